@@ -1,0 +1,5 @@
+using Autodesk.ProcessPower.P360.Data;
+
+namespace PnIDModeler.Web
+{
+}

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Autodesk.ProcessPower.P360.Data;
+using Simple.OData.Client;
+
+namespace PnIDModeler.Web
+{
+    /// <summary>
+    /// Builds a service-code to description map from the picklist tables, then adds codes used only
+    /// in pipeline groups with an empty description.
+    /// </summary>
+    public class GetServicesListRequest : P360Request
+    {
+        private string m_projectId;
+
+        internal GetServicesListRequest(string prjId)
+        {
+            m_projectId = prjId;
+        }
+
+        public string ProjectId 
+        {
+            get { return m_projectId; }
+            set { m_projectId = value ; }
+        }
+
+        public override P360Response GetResponseImpl()
+        {
+            var services = new Dictionary<string, string>();
+            var annotations = new ODataFeedAnnotations();
+
+            #region list of services from PicklistValuesTable
+            var tmp = Task.Run(() =>
+            {
+                return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                .Key(ProjectId)
+                .NavigateTo<DataSetInfo>(p => p.DataSets)
+                .Key("PnID")
+                .NavigateTo<Table>(p => p.Tables)
+                .Key("PnPPicklists")
+                .NavigateTo<Row>(p => p.Rows)
+                .Filter(p => p.Properties["PicklistName"] == "Services")
+                .WithProperties(p => p.Properties)
+                .FindEntriesAsync(annotations);
+            }).Result;
+            #endregion
+
+            // Only the first page of picklist rows is read, because this query is not followed by
+            // a paging loop.
+            foreach (Row service in tmp)
+            {
+                // A failure for one picklist row is swallowed, so its values are skipped while the
+                // rest still load.
+                try 
+                {
+                    object sericeId = service.Properties["PnPID"];
+
+                    #region list of service descriptions from picklist values table
+                    var tmp2 = Task.Run(() =>
+                    {
+                        return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                        .Key(ProjectId)
+                        .NavigateTo<DataSetInfo>(p => p.DataSets)
+                        .Key("PnID")
+                        .NavigateTo<Table>(p => p.Tables)
+                        .Key("PnPPicklistValues")
+                        .NavigateTo<Row>(p => p.Rows)
+                        .Filter(p => p.Properties["PicklistId"] == sericeId)
+                        .WithProperties(p => p.Properties)
+                        .FindEntriesAsync(annotations);
+                    }).Result;
+                    #endregion
+
+                    foreach (Row descRow in tmp2)
+                    {
+                        object serviceId = descRow.Properties["PicklistValue"];
+                        object serviceDesc = descRow.Properties["PicklistValueDescription"];
+                        // Indexer assignment lets a later row with the same value overwrite an
+                        // earlier description instead of throwing.
+                        services[serviceId.ToString()] = serviceDesc.ToString();
+                    }
+                }
+                catch { }
+            }
+
+            #region list of services from pipline group table
+            var tmp1 = Task.Run(() =>
+            {
+                return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                .Key(ProjectId)
+                .NavigateTo<DataSetInfo>(p => p.DataSets)
+                .Key("PnID")
+                .NavigateTo<Table>(p => p.Tables)
+                .Key("PipeLineGroup")
+                .NavigateTo<Row>(p => p.Rows)
+                .WithProperties(p => p.Properties)
+                .FindEntriesAsync(annotations);
+            }).Result;
+            #endregion
+
+            foreach (Row p in tmp1)
+            {
+                if (p.Properties.ContainsKey("Service") == true)
+                {
+                    object value = p.Properties["Service"];
+
+                    if (value != null)
+                    {
+                        string val = value.ToString().Trim();
+
+                        // Codes are trimmed and blanks ignored; an existing picklist description
+                        // is never replaced by an empty one.
+                        if (!string.IsNullOrEmpty(val) && !services.ContainsKey(val))
+                        {
+                            services[val] = "";
+                        }
+                    }
+                }
+            }
+
+            Dictionary<string, string> retVal = new Dictionary<string, string>();
+
+            // Entries are added in key order, so enumeration yields codes sorted by key.
+            foreach (KeyValuePair<string, string> kvp in services.OrderBy(tt=>tt.Key))
+                retVal.Add(kvp.Key, kvp.Value);
+
+            return new GetServicesListResponse() { ServicesList = retVal};
+        }
+    }
+}
