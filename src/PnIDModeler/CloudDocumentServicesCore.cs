@@ -14,8 +14,6 @@ using Autodesk.ProcessPower.P360.Data;
 using Autodesk.Plant.Common;
 
 using PnIDModeler.Web;
-using PnIDModeler.ViewModelUIFramework;
-using PnIDModeler.COMWrapperFramewrok;
 
 
 using Microsoft.Win32;

@@ -14,11 +14,12 @@ namespace PnIDModeler
     public partial class ESW_ContentControl : UserControl
     {
         /// <summary>
-        /// The content control has no code-behind logic; its layout comes from the XAML.
+        /// Shows the modeler's current page; the XAML's data templates pick each page's view.
         /// </summary>
         public ESW_ContentControl()
         {
             InitializeComponent();
+            DataContext = ClientApp.ModelerViewModel;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using MC3DotNetWrapper;
-using PnIDModeler.Common;
 using PnIDModeler.ViewModels;
 
 namespace PnIDModeler.Models

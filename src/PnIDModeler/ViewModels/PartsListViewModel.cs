@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using PnIDModeler.Models;
 using Autodesk.ProcessPower.P360.Data;
-using UserInterfaceUtility.UIThreadDispatcher.Extensions;
 using Point = System.Windows.Point;
 
 namespace PnIDModeler.ViewModels
@@ -33,7 +32,7 @@ namespace PnIDModeler.ViewModels
         /// Decides which action the next PlacePart call runs during journal replay. It is reset to
         /// PlacePart before each dispatch, so each recorded click runs its action once.
         /// </summary>
-        public PartsListClickType ClickType;
+        public ViewModels.PartsListClickType ClickType;
 
         private ICommand _PlacePartCommand;
         private ICommand _MapPartCommand;
@@ -281,7 +280,7 @@ namespace PnIDModeler.ViewModels
             IgnorePartCommand = new RelayCommand(IgnorePart);
             ZoomToPartCommand = new RelayCommand(ZoomToPart);
             BranchListCommand = new RelayCommand(ShowBranchList);
-            ClickType = PartsListClickType.PlacePart;
+            ClickType = ViewModels.PartsListClickType.PlacePart;
         }
 
         private void PlacePart(object obj)
@@ -291,16 +290,16 @@ namespace PnIDModeler.ViewModels
             // click defaults to placing.
             if (Autodesk.Revit.UI.BrowserUtility.IsJournalReplaying()) {
                 switch (ClickType) {
-                    case PartsListClickType.ClearMapping:
-                        ClickType = PartsListClickType.PlacePart;                                
+                    case ViewModels.PartsListClickType.ClearMapping:
+                        ClickType = ViewModels.PartsListClickType.PlacePart;                                
                         ClearMap(obj);
                         return;
-                    case PartsListClickType.IgnorePart:
-                        ClickType = PartsListClickType.PlacePart;
+                    case ViewModels.PartsListClickType.IgnorePart:
+                        ClickType = ViewModels.PartsListClickType.PlacePart;
                         IgnorePart(obj);
                         return;
-                    case PartsListClickType.MapToExisting:
-                        ClickType = PartsListClickType.PlacePart;
+                    case ViewModels.PartsListClickType.MapToExisting:
+                        ClickType = ViewModels.PartsListClickType.PlacePart;
                         MapPart(obj);
                         return;
                 }                
@@ -308,8 +307,8 @@ namespace PnIDModeler.ViewModels
             else {
                 // Outside replay the three other actions have their own commands, so any leftover
                 // ClickType is reset to the default.
-                if(ClickType != PartsListClickType.PlacePart) {
-                    ClickType = PartsListClickType.PlacePart;
+                if(ClickType != ViewModels.PartsListClickType.PlacePart) {
+                    ClickType = ViewModels.PartsListClickType.PlacePart;
                 }                
             }
             // Ids are matched by string against PartId. Start and end rows are checked before the
@@ -367,7 +366,7 @@ namespace PnIDModeler.ViewModels
         {
             if (bUpdateViewer)
                 ShowDrawing(partInfoVM);
-            if(partInfoVM.MappingStatus == MappingStatus.None)
+            if(partInfoVM.MappingStatus == PartStatus.None)
             {
                 ClientApp.HostApp.IgnorePart(partInfoVM, false);
             }
@@ -376,6 +375,19 @@ namespace PnIDModeler.ViewModels
         }
 
         public void PlacePartFromHandle(string dwgHandle ) {
+            // The start part, the inline rows and the end part are tried in list order; rows
+            // without a handle can't match.
+            var rows = new List<PartInfoViewModel>();
+            if (StartPart != null)
+                rows.Add(StartPart);
+            rows.AddRange(PartsList);
+            if (EndPart != null)
+                rows.Add(EndPart);
+            foreach (PartInfoViewModel piVM in rows)
+            {
+                if (getPartHandler(piVM) != null && PlacePartFromHandleAndRow(dwgHandle, piVM))
+                    return;
+            }
         }
 
         /// <summary>
@@ -543,7 +555,7 @@ namespace PnIDModeler.ViewModels
             SelectedBranchID = context.getBranchKeyByPartInfo(partVM);
             //load the line group that connect with this selected part
             if(SelectedBranchID.LineId != SelectedLine.LineId) {
-                PnIDKey k = new PnIDKey(SelectedProject.Id, SelectedBranchID.DrawingId);
+                PnIDKey k = new PnIDKey(SelectedProject.Id, SelectedBranchID.DrawingId, null, null);
                 var lst = context.getLineInfoList(k);
                 if (lst == null)
                     return;
@@ -648,7 +660,7 @@ namespace PnIDModeler.ViewModels
                             foreach (DrawingInfoViewModel divm in dsVM.DrawingsList)
                             {
                                 int id = piVM.PartRow.EntityLinks.ElementAt( 0 ).DrawingId;
-                                if ( divm.DrawingId == id && divm.ViewerURN != JavaScriptInteractor.NewUrn )
+                                if ( divm.DrawingId == id.ToString() && divm.ViewerURN != JavaScriptInteractor.NewUrn )
                                 {
                                     JavaScriptInteractor.changeDrawing(divm.ViewerURN, getLineGroupHandlers());
                                     drawVM.DisplayedDrawing = divm;

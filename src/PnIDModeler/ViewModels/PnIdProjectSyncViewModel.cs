@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using PnIDModeler.Models;
-using UserInterfaceUtility.UIThreadDispatcher.Extensions;
 
 namespace PnIDModeler.ViewModels
 {

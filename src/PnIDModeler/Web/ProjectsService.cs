@@ -48,9 +48,9 @@ namespace PnIDModeler.Web
             m_p360config = new P360CloudConfig(p360CloudConfigPath);
             // A timeout of -1 ms means no timeout. Each signer reads the token through a delegate
             // instead of capturing one token value.
-            m_projectOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServices.GetInstance().GetOAuth2AccessToken()) };
-            m_notificationOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServices.GetInstance().GetOAuth2AccessToken()) };
-            m_ossOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServices.GetInstance().GetOAuth2AccessToken()) };
+            m_projectOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServicesBase.GetInstance().GetOAuth2AccessToken()) };
+            m_notificationOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServicesBase.GetInstance().GetOAuth2AccessToken()) };
+            m_ossOptions = new RestClientOptions { Timeout = TimeSpan.FromMilliseconds(-1), SignerType = RequestSignerType.Custom, CustomSigner = new DesktopRequestSigner(() => AdWebServicesBase.GetInstance().GetOAuth2AccessToken()) };
             // Binding runs after the defaults are set, so any property named in a section
             // overrides the value assigned above.
             m_config.GetSection("plant-projects").Bind(m_projectOptions);

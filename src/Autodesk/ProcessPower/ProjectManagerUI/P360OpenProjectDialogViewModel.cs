@@ -15,7 +15,6 @@ using Autodesk.JsonApi.Serialization;
 using Autodesk.Plant.Common.Entities;
 using Autodesk.Plant.Projects.Client;
 using Newtonsoft.Json;
-using UserInterfaceUtility;
 using Autodesk.ProcessPower.P360.Data;
 using PnIDModeler;
 using PnIDModeler.Web;

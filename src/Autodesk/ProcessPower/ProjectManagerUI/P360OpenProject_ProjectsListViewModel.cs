@@ -9,7 +9,6 @@ using Autodesk.Plant.Common.Entities;
 using Autodesk.Plant.Projects.Client;
 using Newtonsoft.Json;
 using Microsoft.Win32;
-using UserInterfaceUtility;
 using Microsoft.Extensions.Configuration;
 using Autodesk.ProcessPower.P360.Data;
 using PnIDModeler;
