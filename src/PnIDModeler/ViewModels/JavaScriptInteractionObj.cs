@@ -1,4 +1,5 @@
-using System.Windows;
+using System;
+using System.Threading;
 using CefSharp.Wpf;
 
 namespace PnIDModeler.ViewModels
@@ -6,16 +7,19 @@ namespace PnIDModeler.ViewModels
     /// <summary>
     /// Bridge between the viewer page (LMVViewer.html) and the parts list. The add-in calls the
     /// page's selectNode, zoomToNode and changeDrawing functions; the page calls objectSelected
-    /// on the object registered as "winformObj".
+    /// on the object registered as "winformObj". It keeps no WPF-typed field, so it can be made
+    /// where WPF does not run.
     /// </summary>
     public class JavaScriptInteractionObj
     {
         private readonly PartsListViewModel m_partsListViewModel;
-        private ChromiumWebBrowser m_browser;
+        private readonly SynchronizationContext m_uiContext;
+        private Action<string> m_runScript;
 
         public JavaScriptInteractionObj(PartsListViewModel partsListViewModel)
         {
             m_partsListViewModel = partsListViewModel;
+            m_uiContext = SynchronizationContext.Current;
         }
 
         /// <summary>
@@ -25,7 +29,11 @@ namespace PnIDModeler.ViewModels
 
         public void SetChromeBrowser(ChromiumWebBrowser browser)
         {
-            m_browser = browser;
+            m_runScript = script =>
+            {
+                if (browser.IsBrowserInitialized)
+                    browser.ExecuteScriptAsync(script);
+            };
         }
 
         public void selectNode(string handle)
@@ -48,12 +56,13 @@ namespace PnIDModeler.ViewModels
         }
 
         /// <summary>
-        /// Called by the page when the user picks an object in the drawing.
+        /// Called by the page, on the browser's thread, when the user picks an object in the
+        /// drawing; the part is placed on the thread that made this object.
         /// </summary>
         public void objectSelected(string handle)
         {
-            if (Application.Current != null)
-                Application.Current.Dispatcher.Invoke(() => m_partsListViewModel.PlacePartFromHandle(handle));
+            if (m_uiContext != null)
+                m_uiContext.Send(state => m_partsListViewModel.PlacePartFromHandle(handle), null);
             else
                 m_partsListViewModel.PlacePartFromHandle(handle);
         }
@@ -65,8 +74,7 @@ namespace PnIDModeler.ViewModels
 
         private void RunScript(string script)
         {
-            if (m_browser != null && m_browser.IsBrowserInitialized)
-                m_browser.ExecuteScriptAsync(script);
+            m_runScript?.Invoke(script);
         }
     }
 }
