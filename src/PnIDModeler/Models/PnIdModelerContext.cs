@@ -20,7 +20,6 @@ namespace PnIDModeler.Models
     {
         private static PnIdModelerContext s_context = null;
 
-        private ObservableCollection<DrawingInfoViewModel> m_drawings;
         private readonly Dictionary<PnIDKey, ObservableCollection<LineInfoViewModel>> m_lineInfoLists = new Dictionary<PnIDKey, ObservableCollection<LineInfoViewModel>>();
         private readonly Dictionary<PnIDKey, PartInfoViewModel> m_startParts = new Dictionary<PnIDKey, PartInfoViewModel>();
         private readonly Dictionary<PnIDKey, PartInfoViewModel> m_endParts = new Dictionary<PnIDKey, PartInfoViewModel>();
@@ -83,18 +82,15 @@ namespace PnIDModeler.Models
         }
 
         /// <summary>
-        /// The project's drawings, loaded on first use.
+        /// The project's drawings; empty until loadDrawingInfoList.
         /// </summary>
-        public ObservableCollection<DrawingInfoViewModel> getDrawingInfoList()
+        public ObservableCollection<DrawingInfoViewModel> DrawingInfoList { get; set; } = new ObservableCollection<DrawingInfoViewModel>();
+
+        public void loadDrawingInfoList()
         {
-            if (m_drawings == null)
-            {
-                var response = AdWebServices.CreateGetDrawingsListRequest(SelectedProject.Id, SelectedProject.Namespace).GetResponse() as GetDrawingsListResponse;
-                if (response == null)
-                    return new ObservableCollection<DrawingInfoViewModel>();
-                m_drawings = new ObservableCollection<DrawingInfoViewModel>(response.DrawingsList.Select(r => new DrawingInfoViewModel(r)));
-            }
-            return m_drawings;
+            var response = AdWebServices.CreateGetDrawingsListRequest(SelectedProject.Id, SelectedProject.Namespace).GetResponse() as GetDrawingsListResponse;
+            if (response != null)
+                DrawingInfoList = new ObservableCollection<DrawingInfoViewModel>(response.DrawingsList.Select(r => new DrawingInfoViewModel(r)));
         }
 
         /// <summary>
@@ -176,21 +172,37 @@ namespace PnIDModeler.Models
             return branchKey == null ? null : new PnIDKey(branchKey) { PartId = null };
         }
 
+        /// <summary>
+        /// The branch's start part; the selected line group is loaded first when it is not yet.
+        /// </summary>
         public PartInfoViewModel getStartPart(PnIDKey branchKey)
         {
-            PartInfoViewModel part = null;
-            var key = branchKeyOf(branchKey);
-            if (key != null)
-                m_startParts.TryGetValue(key, out part);
-            return part;
+            return getEndOfBranch(m_startParts, branchKey);
         }
 
         public PartInfoViewModel getEndPart(PnIDKey branchKey)
         {
+            return getEndOfBranch(m_endParts, branchKey);
+        }
+
+        private PartInfoViewModel getEndOfBranch(Dictionary<PnIDKey, PartInfoViewModel> ends, PnIDKey branchKey)
+        {
             PartInfoViewModel part = null;
             var key = branchKeyOf(branchKey);
+            if (key == null && SelectedLineInfo != null || key != null && !ends.ContainsKey(key) && key.LineId == SelectedLineInfo?.LineId)
+            {
+                try
+                {
+                    createPartListCache();
+                }
+                catch (AggregateException)
+                {
+                    return null;
+                }
+                key = branchKeyOf(branchKey);
+            }
             if (key != null)
-                m_endParts.TryGetValue(key, out part);
+                ends.TryGetValue(key, out part);
             return part;
         }
 

@@ -26,7 +26,7 @@ namespace PnIDModeler.ViewModels
             get
             {
                 var context = PnIdModelerContext.getPnIdModelerContext();
-                return context == null ? new ObservableCollection<DrawingInfoViewModel>() : context.getDrawingInfoList();
+                return context == null ? new ObservableCollection<DrawingInfoViewModel>() : context.DrawingInfoList;
             }
         }
 

@@ -60,7 +60,8 @@ namespace PnIDModeler.ViewModels
             var context = PnIdModelerContext.createPnIdModelerContext(project);
             _PnIdProjectSyncViewModel.SyncProgress = 0;
             CurrentPage = _PnIdProjectSyncViewModel;
-            var drawings = context.getDrawingInfoList();
+            context.loadDrawingInfoList();
+            var drawings = context.DrawingInfoList;
             for (int i = 0; i < drawings.Count; i++)
             {
                 context.getLineInfoList(PnIDKey.NewDrawingIdKey(drawings[i].DrawingId, context));
