@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Autodesk.ProcessPower.P360.Data;
+using CloudService;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PnIDModeler.ViewModels;
+using PnIDModeler.Web;
+using Xunit;
+
+namespace PnIDModeler.Tests
+{
+    /// <summary>
+    /// The start of the add-in as ClientApp joins it: the welcome page, the request for the
+    /// open-project dialog, and opening a project up to the drawing selection page. The dialog
+    /// itself is a WPF window and is not run here.
+    /// </summary>
+    public class StartFlowTests : IDisposable
+    {
+        /// <summary>A host that refuses to associate any project with its document.</summary>
+        private class RefusingHost : RecordingHost, IHostApp
+        {
+            bool IHostApp.SwitchPnIDProject(string projectId, string projectName)
+            {
+                Calls.Add("SwitchPnIDProject " + projectId);
+                return false;
+            }
+        }
+
+        public void Dispose()
+        {
+            ClientApp.HostApp = null;
+            ClientApp.ClassMapping = null;
+        }
+
+        /// <summary>
+        /// Starts the stand-in on cloud.json with drawing A (5) only: GetDrawingsListRequest fetches
+        /// the first drawing's document info at once and the others' on a worker thread, which
+        /// would outlive the test.
+        /// </summary>
+        private static CloudServer ServeNoDrawings()
+        {
+            JObject data;
+            using (var reader = new JsonTextReader(File.OpenText(TestCloud.TestFile("cloud.json"))) { DateParseHandling = DateParseHandling.None })
+                data = JObject.Load(reader);
+            var rows = data["Projects"][0]["DataSets"][0]["Tables"].Single(t => (string)t["Id"] == "PnPDrawings")["Rows"];
+            // GetDrawingsListRequest refreshes the drawing page through WPF's Dispatcher, which Mono
+            // lacks: under test the project has no drawing rows.
+            foreach (var row in rows.Where(r => (string)r["PnPType"] == "DWG").ToList())
+                row.Remove();
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, data.ToString());
+                return CloudServer.Start(file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Start_ShowsTheWelcomePage_WithTheDefaultMapping()
+        {
+            var host = new RecordingHost();
+            ClientApp.Start(host);
+            Assert.Same(host, ClientApp.HostApp);
+            Assert.IsType<WelcomeOrMessageViewModel>(ClientApp.ModelerViewModel.CurrentPage);
+            Assert.Equal("Gate Valve", ClientApp.ClassMapping.ClassMappings.Single(m => m.PnIDClassName == "GateValve").RevitFamilyName);
+        }
+
+        [Fact]
+        public void WelcomeNext_AsksTheHostForTheOpenProjectDialog()
+        {
+            var host = new RecordingHost();
+            ClientApp.Start(host);
+            var welcome = ClientApp.ModelerViewModel.CurrentPage;
+            welcome.NextScreenCommand.Execute(null);
+            // The licence is checked by the dialog, not by the welcome page.
+            Assert.Equal(new[] { "invokeOpenProjectDialog True" }, host.Calls);
+            Assert.Same(welcome, ClientApp.ModelerViewModel.CurrentPage);
+        }
+
+        [Fact]
+        public async Task OpenProject_SwitchesTheHostsProject_ThenSyncsToTheDrawingSelectionPage()
+        {
+            var host = new RecordingHost();
+            ClientApp.Start(host);
+            var modeler = ClientApp.ModelerViewModel;
+            var sync = (PnIdProjectSyncViewModel)modeler.Pages[3];
+            var seen = new List<string>();
+            sync.PropertyChanged += (s, e) => seen.Add(modeler.CurrentPage.GetType().Name + " " + sync.SyncProgress);
+            modeler.PropertyChanged += (s, e) => seen.Add(modeler.CurrentPage.GetType().Name + " " + sync.SyncProgress);
+            using (var cloud = ServeNoDrawings())
+            {
+                var project = ((GetProjectsListResponse)AdWebServices.CreateGetProjectsListRequest().GetResponse()).ProjectsList.Single();
+                await ClientApp.OpenProject(project);
+
+                Assert.Equal(new[] { "SwitchPnIDProject P1" }, host.Calls);
+                Assert.Equal("Sample Plant", host.GetAssociatedProjectName());
+                // The progress is reset before the sync page shows, and is full before it goes.
+                Assert.Equal(new[]
+                {
+                    "WelcomeOrMessageViewModel 0", "PnIdProjectSyncViewModel 0",
+                    "PnIdProjectSyncViewModel 100", "DrawingSelectionViewModel 100",
+                }, seen);
+                Assert.Same(project, modeler.CurrentPage.SelectedProject);
+                Assert.Empty(((DrawingSelectionViewModel)modeler.CurrentPage).DrawingsList);
+                Assert.Single(cloud.Requests, r => r.PathAndQuery.Contains("/Rows?"));
+            }
+        }
+
+        [Fact]
+        public void Refused_TheLicenceGreysTheWelcomePage_AndARefusedProjectIsNotOpened()
+        {
+            var host = new RefusingHost();
+            ClientApp.Start(host);
+            var welcome = (WelcomeOrMessageViewModel)ClientApp.ModelerViewModel.CurrentPage;
+            Assert.False(welcome.HasC4REntitlement);
+            Assert.Equal("#d3d3d3", welcome.ButtonBackground);
+
+            host.Calls.Clear();
+            Assert.Null(ClientApp.OpenProject(new ProjectInfo { Id = "P1", Name = "Sample Plant" }));
+            Assert.Equal(new[] { "SwitchPnIDProject P1" }, host.Calls);
+            Assert.Same(welcome, ClientApp.ModelerViewModel.CurrentPage);
+        }
+    }
+}
