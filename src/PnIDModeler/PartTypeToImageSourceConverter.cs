@@ -153,7 +153,7 @@ namespace PnIDModeler
                     return "../Resources/ClassIcons/General2HeatExchanger.png";
                 else if (value1.Contains("shelltubeheatexchanger"))
                     return "../Resources/ClassIcons/ShellTubeHeatExchanger.png";
-                else if (value1.Contains("centrifugalpump") && value1.Contains("horizontalcentrifugalpump") && value1.Contains("verticalinlinepump"))
+                else if (value1.Contains("centrifugalpump") || value1.Contains("horizontalcentrifugalpump") || value1.Contains("verticalinlinepump"))
                     return "../Resources/ClassIcons/HorizontalCentrifugalPump.png";
                 else if (value1.Contains("conerooftank"))
                     return "../Resources/ClassIcons/ConeRoofTank.png";
