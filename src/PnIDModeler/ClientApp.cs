@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.ProjectManagerUI;
+using PnIDModeler.Resources;
 using PnIDModeler.ViewModels;
 
 namespace PnIDModeler
@@ -56,13 +58,25 @@ namespace PnIDModeler
 
         /// <summary>
         /// Associates the project with the host's document, then loads it into the modeler in the
-        /// background. Returns null when the host refuses the project.
+        /// background; a failure goes to the host and the welcome page shows again. Returns null
+        /// when the host refuses the project.
         /// </summary>
         public static Task OpenProject(ProjectInfo project)
         {
             if (!HostApp.SwitchPnIDProject(project.Id, project.Name))
                 return null;
-            return Task.Run(() => ModelerViewModel.SyncProject(project));
+            return Task.Run(() =>
+            {
+                try
+                {
+                    ModelerViewModel.SyncProject(project);
+                }
+                catch (Exception ex)
+                {
+                    HostApp.ReportError(ResourceMain.IDS_PROJECT_OOPS, ex.Message);
+                    ModelerViewModel.CurrentPage = ModelerViewModel.Pages[2];
+                }
+            });
         }
     }
 }

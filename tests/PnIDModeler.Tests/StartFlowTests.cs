@@ -115,6 +115,17 @@ namespace PnIDModeler.Tests
         }
 
         [Fact]
+        public async Task OpenProject_ReportsAFailedSyncToTheHost_AndShowsTheWelcomePageAgain()
+        {
+            var host = new RecordingHost();
+            ClientApp.Start(host);
+            // No cloud stand-in runs: loading the drawings fails.
+            await ClientApp.OpenProject(new ProjectInfo { Id = "P1", Name = "Sample Plant" });
+            Assert.StartsWith("ReportError ", host.Calls.Last());
+            Assert.IsType<WelcomeOrMessageViewModel>(ClientApp.ModelerViewModel.CurrentPage);
+        }
+
+        [Fact]
         public void Refused_TheLicenceGreysTheWelcomePage_AndARefusedProjectIsNotOpened()
         {
             var host = new RefusingHost();

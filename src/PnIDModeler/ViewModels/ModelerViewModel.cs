@@ -80,10 +80,6 @@ namespace PnIDModeler.ViewModels
             if (e.PropertyName == "MoveToNextScreen")
             {
                 _ViewerPanelViewModel.SetCurrentPanelByIndex(0);
-                ((LineSelectionViewModel)_ViewerPanelViewModel.Panels[0]).LineCollection = null;
-                var drawing = _ViewerPanelViewModel.DisplayedDrawing;
-                if (drawing != null && drawing.ViewerURN != _ViewerPanelViewModel.JavaScriptInteractor.NewUrn)
-                    _ViewerPanelViewModel.JavaScriptInteractor.changeDrawing(drawing.ViewerURN, string.Empty);
                 CurrentPage = _ViewerPanelViewModel;
             }
         }
@@ -92,6 +88,19 @@ namespace PnIDModeler.ViewModels
         {
             if (e.PropertyName == "MoveToHomeScreen")
                 CurrentPage = _DrawingSelectionViewModel;
+            else if (e.PropertyName == "DisplayedDrawing" && _ViewerPanelViewModel.DisplayedDrawing != null)
+                ShowDrawing(_ViewerPanelViewModel.DisplayedDrawing);
+        }
+
+        /// <summary>
+        /// The line list and the viewer page follow the displayed drawing.
+        /// </summary>
+        private void ShowDrawing(DrawingInfoViewModel drawing)
+        {
+            var context = PnIdModelerContext.getPnIdModelerContext();
+            ((LineSelectionViewModel)_ViewerPanelViewModel.Panels[0]).LineCollection = context.getLineInfoList(PnIDKey.NewDrawingIdKey(drawing.DrawingId, context));
+            if (drawing.ViewerURN != _ViewerPanelViewModel.JavaScriptInteractor.NewUrn)
+                _ViewerPanelViewModel.JavaScriptInteractor.changeDrawing(drawing.ViewerURN, string.Empty);
         }
 
         private void Panel_PropertyChanged(object sender, PropertyChangedEventArgs e)

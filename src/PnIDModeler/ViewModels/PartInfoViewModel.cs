@@ -89,6 +89,14 @@ namespace PnIDModeler.ViewModels
         }
 
         /// <summary>
+        /// Whether the host finds the placed part connected at both ends.
+        /// </summary>
+        public bool IsConnected
+        {
+            get { return ClientApp.HostApp == null || ClientApp.HostApp.IsPartConnected(this); }
+        }
+
+        /// <summary>
         /// Names of the extra parts the host placed with a pipe, one a line; empty when none.
         /// </summary>
         public string ExtraPartsInfo
@@ -107,6 +115,7 @@ namespace PnIDModeler.ViewModels
             RaisePropertyChanged("MappingStatus");
             RaisePropertyChanged("MappingStatusElaboration");
             RaisePropertyChanged("ExtraPartsInfo");
+            RaisePropertyChanged("IsConnected");
         }
 
         private string GetProperty(string name)
