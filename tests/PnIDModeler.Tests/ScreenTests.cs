@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Autodesk.ProcessPower.P360.Data;
@@ -151,6 +152,11 @@ namespace PnIDModeler.Tests
                 Parts.PlacePartFromHandle("2B1");
                 Assert.Equal("PlacePart 100 0", host.Calls.Last());
                 Assert.Same(Drawing("6"), Viewer.DisplayedDrawing);
+
+                // The extra parts a pipe holds come from the host, one a line.
+                host.AdditionalParts["12"] = new List<string> { "Flange", "Gasket" };
+                Assert.Equal("Flange" + Environment.NewLine + "Gasket", Parts.PartsList.Single(p => p.PartId == "12").ExtraPartsInfo);
+                Assert.Equal("", Parts.PartsList.Single(p => p.PartId == "14").ExtraPartsInfo);
             }
         }
 
