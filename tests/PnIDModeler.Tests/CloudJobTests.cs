@@ -182,7 +182,7 @@ namespace PnIDModeler.Tests
             using (TestCloud.Start(pageSize: 1))
             {
                 var tables = Get<GetTablesListResponse>(AdWebServices.CreateGetTablesListRequest("P1")).TablesList;
-                Assert.Equal(new[] { "Equipment", "HandValves" }, tables.Select(t => t.Id));
+                Assert.Equal(new[] { "PnPProject", "Equipment", "HandValves" }, tables.Select(t => t.Id));
             }
         }
 

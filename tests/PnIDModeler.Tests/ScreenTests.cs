@@ -215,6 +215,7 @@ namespace PnIDModeler.Tests
                 Assert.Equal("P1||||", PnIDKey.NewProjectIdKey("P1").ToString());
                 Assert.Equal("P1|6|||", PnIDKey.NewDrawingIdKey("6", context).ToString());
                 Assert.Equal("P1|6|7||12", PnIDKey.NewPartIdKey("12", context).ToString());
+                Assert.Equal("PIP", context.getProjectStandard());
 
                 var branchRow = Parts.PartsList.Single(p => p.IsBranch);
                 Assert.Equal("P1|6|7|9|", context.getBranchKeyByPartInfo(branchRow).ToString());

@@ -7,6 +7,7 @@ using Autodesk.ProcessPower.P360.Data;
 using CloudService;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PnIDModeler.Models;
 using PnIDModeler.ViewModels;
 using PnIDModeler.Web;
 using Xunit;
@@ -109,6 +110,9 @@ namespace PnIDModeler.Tests
                     "PnIdProjectSyncViewModel 100", "DrawingSelectionViewModel 100",
                 }, seen);
                 Assert.Same(project, modeler.CurrentPage.SelectedProject);
+                // The project's substitution palettes were fetched beside its other local files.
+                Assert.Equal(Path.Combine(Path.GetTempPath(), "PnIDModeler", "P1", "Symbols/GateValve.png"),
+                    PnIdModelerContext.getPnIdModelerContext().SubstitutionPalettesImages["gatevalve"]);
                 Assert.Empty(((DrawingSelectionViewModel)modeler.CurrentPage).DrawingsList);
                 Assert.Single(cloud.Requests, r => r.PathAndQuery.Contains("/Rows?"));
             }
