@@ -25,7 +25,8 @@ namespace PnIDModeler.Tests
     }
 
     /// <summary>
-    /// The tests' host: it records what the add-in asks of it and answers from its fields.
+    /// The tests' host: it records what the add-in asks of it and answers from its fields; its
+    /// licence check refuses.
     /// </summary>
     public class RecordingHost : IHostApp
     {
@@ -35,7 +36,6 @@ namespace PnIDModeler.Tests
         public readonly Dictionary<string, List<string>> AdditionalParts = new Dictionary<string, List<string>>();
         public string AssociatedProjectId;
         public string AssociatedProjectName;
-        public bool Entitled;
         public bool Closing;
         public int AddinId = 42;
 
@@ -84,7 +84,10 @@ namespace PnIDModeler.Tests
         public string GetAssociatedProjectName() { return AssociatedProjectName; }
         public BitmapImage GetAssociatedProjectImage() { return null; }
         public void ResetEntitlement() { }
-        public bool HasEntitlement() { Calls.Add("HasEntitlement"); return Entitled; }
+        /// <summary>
+        /// The licence check refuses, always.
+        /// </summary>
+        public bool HasEntitlement() { Calls.Add("HasEntitlement"); return false; }
         public bool IsDockableWindowVisible() { return true; }
         public void LaunchHelp(string productName, Guid helpPageGuid) { Calls.Add("LaunchHelp " + productName); }
         public void LaunchRevitHelp(string contextId) { Calls.Add("LaunchRevitHelp " + contextId); }
