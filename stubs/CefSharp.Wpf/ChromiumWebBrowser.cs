@@ -1,6 +1,6 @@
 // Plain stand-in for CefSharp.Wpf.ChromiumWebBrowser. It renders nothing: it reports itself
-// initialized once loaded, keeps the address it is asked to load and the objects registered for
-// scripts, and records the scripts it is asked to run.
+// initialized once loaded, shows the address it is asked to load as text, and keeps the objects
+// registered for scripts and the scripts it is asked to run.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -27,26 +27,22 @@ namespace CefSharp.Wpf
             private set { SetValue(IsBrowserInitializedProperty, value); }
         }
 
-        public string Address { get; private set; }
-
-        public Dictionary<string, object> JsObjects { get; } = new Dictionary<string, object>();
-
-        public List<string> Scripts { get; } = new List<string>();
+        private readonly Dictionary<string, object> _jsObjects = new Dictionary<string, object>();
+        private readonly List<string> _scripts = new List<string>();
 
         public void Load(string url)
         {
-            Address = url;
             Content = url;
         }
 
         public void RegisterJsObject(string name, object objectToBind)
         {
-            JsObjects[name] = objectToBind;
+            _jsObjects[name] = objectToBind;
         }
 
         public void ExecuteScriptAsync(string script)
         {
-            Scripts.Add(script);
+            _scripts.Add(script);
         }
 
         public void Dispose()
