@@ -1,8 +1,7 @@
 // Plain stand-in for CefSharp.Wpf.ChromiumWebBrowser. It renders nothing: it reports itself
-// initialized once loaded, shows the address it is asked to load as text, and keeps the objects
-// registered for scripts and the scripts it is asked to run.
+// initialized once loaded and shows the address it is asked to load as text; scripts and the
+// objects registered for them have no page to reach.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -27,8 +26,6 @@ namespace CefSharp.Wpf
             private set { SetValue(IsBrowserInitializedProperty, value); }
         }
 
-        private readonly Dictionary<string, object> _jsObjects = new Dictionary<string, object>();
-        private readonly List<string> _scripts = new List<string>();
 
         public void Load(string url)
         {
@@ -37,12 +34,10 @@ namespace CefSharp.Wpf
 
         public void RegisterJsObject(string name, object objectToBind)
         {
-            _jsObjects[name] = objectToBind;
         }
 
         public void ExecuteScriptAsync(string script)
         {
-            _scripts.Add(script);
         }
 
         public void Dispose()

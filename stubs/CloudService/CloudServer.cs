@@ -115,11 +115,9 @@ namespace CloudService
 
         public string Prefix { get; }
 
-        /// <summary>A copy of the loaded data file (changing it does not change the server).</summary>
-        public JObject Data => (JObject)m_data.DeepClone();
 
         /// <summary>The API version the data file declares (1 or 2, default 2).</summary>
-        public int ApiVersion => (int?)m_data["ApiVersion"] ?? 2;
+        private int ApiVersion => (int?)m_data["ApiVersion"] ?? 2;
 
         /// <summary>A snapshot of the requests received so far, oldest first.</summary>
         public IReadOnlyList<ReceivedRequest> Requests

@@ -138,7 +138,7 @@ namespace PnIDModeler.Tests
             };
             foreach (var pair in expected)
             {
-                Assert.Equal(pair.Value, PnIDWaypoint.getPartCategory(new PartInfoViewModel(pair.Key, new PnIDKey())));
+                Assert.Equal(pair.Value, PnIDWaypoint.getPartCategory(new PartInfoViewModel(pair.Key)));
             }
         }
 

@@ -137,27 +137,32 @@ namespace PnIDModeler.Models
                 if (i == 0)
                     m_defaultBranches[line.LineId] = branchKey;
 
-                var start = lines[i].StartParts.FirstOrDefault();
-                m_startParts[branchKey] = start == null ? null : new PartInfoViewModel(start, branchKey) { IsDiffLineGroup = IsPipeLinePart(start) };
-                var end = lines[i].EndParts.FirstOrDefault();
-                m_endParts[branchKey] = end == null ? null : new PartInfoViewModel(end, branchKey) { IsDiffLineGroup = IsPipeLinePart(end) };
+                m_startParts[branchKey] = newEndRow(lines[i].StartParts.FirstOrDefault());
+                m_endParts[branchKey] = newEndRow(lines[i].EndParts.FirstOrDefault());
 
                 var inline = new ObservableCollection<PartInfoViewModel>();
                 foreach (var part in lines[i].InlineParts)
-                    inline.Add(new PartInfoViewModel(part, branchKey, inline.Count(p => p.PartId == part.Id)));
+                    inline.Add(new PartInfoViewModel(part, inline.Count(p => p.PartId == part.Id)));
                 // The other lines of the group are listed under the first one as branch rows.
                 if (i == 0)
                 {
                     foreach (var branch in lines.Skip(1))
-                        inline.Add(new PartInfoViewModel(branch, branchKey) { IsBranch = true });
+                        inline.Add(new PartInfoViewModel(branch) { IsBranch = true });
                 }
                 m_inlinePartLists[branchKey] = inline;
             }
         }
 
-        private static bool IsPipeLinePart(PnIdPart part)
+        /// <summary>
+        /// A start or end row; a pipe line there belongs to another line group.
+        /// </summary>
+        private static PartInfoViewModel newEndRow(PnIdPart part)
         {
-            return new PartInfoViewModel(part, new PnIDKey()).RowType == PartRowType.PipeLines;
+            if (part == null)
+                return null;
+            var row = new PartInfoViewModel(part);
+            row.IsDiffLineGroup = row.RowType == PartRowType.PipeLines;
+            return row;
         }
 
         /// <summary>
@@ -188,8 +193,7 @@ namespace PnIDModeler.Models
         private PartInfoViewModel getEndOfBranch(Dictionary<PnIDKey, PartInfoViewModel> ends, PnIDKey branchKey)
         {
             PartInfoViewModel part = null;
-            var key = branchKeyOf(branchKey);
-            if (key == null && SelectedLineInfo != null || key != null && !ends.ContainsKey(key) && key.LineId == SelectedLineInfo?.LineId)
+            if (SelectedLineInfo != null && !m_defaultBranches.ContainsKey(SelectedLineInfo.LineId))
             {
                 try
                 {
@@ -199,8 +203,8 @@ namespace PnIDModeler.Models
                 {
                     return null;
                 }
-                key = branchKeyOf(branchKey);
             }
+            var key = branchKeyOf(branchKey);
             if (key != null)
                 ends.TryGetValue(key, out part);
             return part;

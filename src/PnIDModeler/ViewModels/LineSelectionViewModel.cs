@@ -63,7 +63,6 @@ namespace PnIDModeler.ViewModels
 
         public override void InvalidateView()
         {
-            LineCollection = null;
             foreach (var line in LineCollection)
                 line.InvalidateView();
         }

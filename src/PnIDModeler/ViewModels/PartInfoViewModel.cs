@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Autodesk.ProcessPower.P360.Data;
-using PnIDModeler.Models;
 
 namespace PnIDModeler.ViewModels
 {
@@ -12,10 +11,9 @@ namespace PnIDModeler.ViewModels
     /// </summary>
     public class PartInfoViewModel : INotifyPropertyChanged
     {
-        public PartInfoViewModel(PnIdEntity partRow, PnIDKey branchKey, int index = 0)
+        public PartInfoViewModel(PnIdEntity partRow, int index = 0)
         {
             PartRow = partRow;
-            Key = new PnIDKey(branchKey) { PartId = partRow.Id };
             Index = index;
             RowType = GetRowType(partRow);
         }
@@ -28,11 +26,6 @@ namespace PnIDModeler.ViewModels
         }
 
         public PnIdEntity PartRow { get; private set; }
-
-        /// <summary>
-        /// The branch the row was listed in, with the part id.
-        /// </summary>
-        public PnIDKey Key { get; private set; }
 
         /// <summary>
         /// Which occurrence of the part in its list this row is; the host acts on that entry.

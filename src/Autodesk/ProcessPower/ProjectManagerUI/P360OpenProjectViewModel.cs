@@ -11,18 +11,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
     public abstract class P360OpenProjectViewModel : INotifyPropertyChanged
     {
         private ICommand _NextScreenCommand;
-        private ICommand _HelpCommand;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
         public ICommand NextScreenCommand
         {
             get { return _NextScreenCommand ?? (_NextScreenCommand = new RelayCommand(MoveToNextScreen)); }
-        }
-
-        public ICommand HelpCommand
-        {
-            get { return _HelpCommand ?? (_HelpCommand = new RelayCommand(HelpInvoked)); }
         }
 
         public void RaisePropertyChanged(string propertyName)
