@@ -129,6 +129,22 @@ namespace PnIDModeler.Tests
         }
 
         [Fact]
+        public void PartsList_ALineGroupReachedFromItsOtherDrawing_ShowsItsStartAndEndParts()
+        {
+            using (TestCloud.Start())
+            {
+                Open();
+                OpenLine("5", "7");
+                Parts.BranchListCommand.Execute(Parts.PartsList.Single(p => p.PartId == "9"));
+                Parts.PlacePartCommand.Execute("21");
+                // Line 9, line 21's start part, leads back to line group 7, now on drawing B.
+                Parts.PlacePartCommand.Execute("9");
+                Assert.Equal("6", Parts.SelectedLine.DrawingId);
+                Assert.Equal("15,16,21", Ids(Parts));
+            }
+        }
+
+        [Fact]
         public void PartOperations_GoToTheHostAfterTheViewerShowsThePartsDrawing()
         {
             using (TestCloud.Start())

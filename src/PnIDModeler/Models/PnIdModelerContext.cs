@@ -133,7 +133,9 @@ namespace PnIDModeler.Models
             var lines = response.LineGroup.Lines;
             for (int i = 0; i < lines.Count; i++)
             {
-                var branchKey = new PnIDKey(SelectedProject.Id, line.DrawingId, line.LineId, null, lines[i].Id);
+                // A line group is the same on each drawing it is drawn on: its branches are kept
+                // without the drawing, so it is found from whichever drawing it is reached.
+                var branchKey = new PnIDKey(SelectedProject.Id, null, line.LineId, null, lines[i].Id);
                 if (i == 0)
                     m_defaultBranches[line.LineId] = branchKey;
 
@@ -174,7 +176,7 @@ namespace PnIDModeler.Models
                 branchKey = SelectedBranchID;
             if (branchKey == null && SelectedLineInfo != null)
                 m_defaultBranches.TryGetValue(SelectedLineInfo.LineId, out branchKey);
-            return branchKey == null ? null : new PnIDKey(branchKey) { PartId = null };
+            return branchKey == null ? null : new PnIDKey(branchKey) { DrawingId = null, PartId = null };
         }
 
         /// <summary>
