@@ -6,6 +6,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
 using System.Windows.Shapes;
 using PnIDModeler.ViewModels;
 
@@ -210,9 +211,9 @@ namespace PnIDModeler
                             if (!string.IsNullOrEmpty(partImageSource))
                             {
                                 var iconImage = new Image();
-                                // The image path comes from the converter as a relative URI
-                                // string; an empty result means no icon.
-                                var iconImageSource = new BitmapImage(new Uri(partImageSource, UriKind.Relative));
+                                // The image path comes from the converter as a URI string
+                                // relative to this view; an empty result means no icon.
+                                var iconImageSource = new BitmapImage(new Uri(BaseUriHelper.GetBaseUri(this), partImageSource));
                                 iconImage.Source = iconImageSource;
                                 iconImage.Height = 30;
                                 iconImage.Width = 30;

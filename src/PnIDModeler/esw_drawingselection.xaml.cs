@@ -183,7 +183,7 @@ namespace PnIDModeler
             }
             vm.IsSearching = false;
             // LineCollection is set to null before the view lookup, so GetDefaultView receives
-            // null, returns null, and the filter line is skipped.
+            // the rebuilt list of every drawing's lines, and the filter hides them until a search.
             vm.LineCollection = null;
             mSearchTextBox.Text = "";
             SearchText.clearSearchText();

@@ -95,7 +95,7 @@ namespace PnIDModeler
         private void ListView_LineList_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Runs when the drawing changes. LineCollection is nulled first, so the view lookup
-            // gets null and no filter is reset.
+            // gets the list rebuilt for the displayed drawing and its filter is reset.
             LineSelectionViewModel vm = (LineSelectionViewModel)this.DataContext;
             if (vm == null) return;
             vm.LineCollection = null;

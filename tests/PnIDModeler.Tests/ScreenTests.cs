@@ -163,6 +163,9 @@ namespace PnIDModeler.Tests
                 Assert.Equal("PlacePart 15 0", host.Calls.Last());
                 Assert.Same(Drawing("6"), Viewer.DisplayedDrawing);
                 Assert.Equal(Drawing("6").ViewerURN, Viewer.JavaScriptInteractor.NewUrn);
+                // The lines panel, built again, lists the displayed drawing's lines.
+                Lines.LineCollection = null;
+                Assert.Equal(new[] { "7", "20" }, Lines.LineCollection.Select(l => l.LineId));
 
                 // An object picked in the viewer places its part, without changing the drawing.
                 Parts.PlacePartFromHandle("2B1");

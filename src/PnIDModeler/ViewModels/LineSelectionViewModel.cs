@@ -12,7 +12,8 @@ namespace PnIDModeler.ViewModels
         private ObservableCollection<LineInfoViewModel> _LineCollection;
 
         /// <summary>
-        /// Rebuilt from the selected drawing on the next read after it is set to null.
+        /// Rebuilt from the drawing the viewer displays (the selected one before the viewer shows
+        /// any) on the next read after it is set to null.
         /// </summary>
         public ObservableCollection<LineInfoViewModel> LineCollection
         {
@@ -21,8 +22,9 @@ namespace PnIDModeler.ViewModels
                 if (_LineCollection == null)
                 {
                     var context = PnIdModelerContext.getPnIdModelerContext();
-                    if (context != null && SelectedDrawing != null)
-                        _LineCollection = context.getLineInfoList(PnIDKey.NewDrawingIdKey(SelectedDrawing.DrawingId, context));
+                    var drawing = ((ViewerPanelViewModel)ClientApp.ModelerViewModel?.Pages[1])?.DisplayedDrawing ?? SelectedDrawing;
+                    if (context != null && drawing != null)
+                        _LineCollection = context.getLineInfoList(PnIDKey.NewDrawingIdKey(drawing.DrawingId, context));
                 }
                 return _LineCollection ?? new ObservableCollection<LineInfoViewModel>();
             }
