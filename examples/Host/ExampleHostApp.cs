@@ -15,10 +15,19 @@ namespace Host
         private string _ProjectName;
 
         public bool IsAppClosing() { return false; }
-        public void PlacePart(PartInfoViewModel partInfo, int Index = 0) { _Statuses[partInfo.PartId] = PartStatus.Mapped; }
-        public void MapPart(PartInfoViewModel partInfo) { _Statuses[partInfo.PartId] = PartStatus.Mapped; }
-        public void ClearMap(PartInfoViewModel partInfo) { _Statuses[partInfo.PartId] = PartStatus.NotMapped; }
-        public void IgnorePart(PartInfoViewModel partInfo, bool bIgnore) { _Statuses[partInfo.PartId] = bIgnore ? PartStatus.Ignore : PartStatus.NotMapped; }
+        public void PlacePart(PartInfoViewModel partInfo, int Index = 0) { SetStatus(partInfo, PartStatus.Mapped); }
+        public void MapPart(PartInfoViewModel partInfo) { SetStatus(partInfo, PartStatus.Mapped); }
+        public void ClearMap(PartInfoViewModel partInfo) { SetStatus(partInfo, PartStatus.NotMapped); }
+        public void IgnorePart(PartInfoViewModel partInfo, bool bIgnore) { SetStatus(partInfo, bIgnore ? PartStatus.Ignore : PartStatus.NotMapped); }
+
+        /// <summary>
+        /// Keeps the part's new status, then has the pane re-read what it shows.
+        /// </summary>
+        private void SetStatus(PartInfoViewModel partInfo, PartStatus status)
+        {
+            _Statuses[partInfo.PartId] = status;
+            ClientApp.ModelerViewModel.CurrentPage.InvalidateView();
+        }
 
         public PartStatus GetPartStatus(PartInfoViewModel partInfo)
         {
