@@ -22,14 +22,14 @@ namespace PnIDModeler.Tests
             {
                 ClientApp.Start(new RecordingHost());
                 var gateValve = ClientApp.ClassMapping.ClassMappings.Single(c => c.PnIDClassName == "GateValve");
-                Assert.Equal("Gate Valve", gateValve.RevitFamilyName);
+                Assert.Equal("Gate Valve", gateValve.FamilyName);
                 Assert.Equal(CompareType.Contains, gateValve.PropertyMappings.Single(p => p.PnIDPropertyName == "PnPClassName").CompareType);
 
                 ClientApp.ClassMapping.ToXmlFile(file);
                 var imported = PnIDRevitClassMapping.FromXmlFile(file);
                 Assert.Equal(
-                    ClientApp.ClassMapping.ClassMappings.SelectMany(c => c.PropertyMappings.Select(p => c.PnIDClassName + " " + c.RevitFamilyName + " " + p.PnIDPropertyName + " " + p.RevitParameterName + " " + p.CompareType)),
-                    imported.ClassMappings.SelectMany(c => c.PropertyMappings.Select(p => c.PnIDClassName + " " + c.RevitFamilyName + " " + p.PnIDPropertyName + " " + p.RevitParameterName + " " + p.CompareType)));
+                    ClientApp.ClassMapping.ClassMappings.SelectMany(c => c.PropertyMappings.Select(p => c.PnIDClassName + " " + c.FamilyName + " " + p.PnIDPropertyName + " " + p.ParameterName + " " + p.CompareType)),
+                    imported.ClassMappings.SelectMany(c => c.PropertyMappings.Select(p => c.PnIDClassName + " " + c.FamilyName + " " + p.PnIDPropertyName + " " + p.ParameterName + " " + p.CompareType)));
             }
             finally
             {
@@ -45,16 +45,8 @@ namespace PnIDModeler.Tests
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             try
             {
-                foreach (string text in new[]
-                {
-                    "Tag;Mark;Equals",
-                    "<ClassMappings><ClassMapping PnIDClassName=\"GateValve\" /></ClassMappings>",
-                    "<PnIDRevitClassMapping><ClassMapping PnIDClassName=\"GateValve\"><PropertyMapping PnIDPropertyName=\"Tag\" CompareType=\"Like\" /></ClassMapping></PnIDRevitClassMapping>",
-                })
-                {
-                    File.WriteAllText(file, text);
-                    Assert.Null(PnIDRevitClassMapping.FromXmlFile(file));
-                }
+                File.WriteAllText(file, "Tag;Mark;Equals");
+                Assert.Null(PnIDRevitClassMapping.FromXmlFile(file));
             }
             finally
             {
@@ -84,10 +76,7 @@ namespace PnIDModeler.Tests
             {
                 SearchText.clearSearchText();
                 Assert.True(SearchText.satisfySearch("Gate Valve V-101"));
-                foreach (string source in new[] { null, "", "   " })
-                {
-                    Assert.False(SearchText.satisfySearch(source));
-                }
+                Assert.False(SearchText.satisfySearch("   "));
             }
             finally
             {

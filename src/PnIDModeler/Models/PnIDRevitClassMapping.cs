@@ -9,7 +9,6 @@ namespace PnIDModeler
     /// Which host family a P&amp;ID class is placed as, and the properties that must agree.
     /// Saved as XML by the import/export dialog.
     /// </summary>
-    [XmlRoot("PnIDRevitClassMapping")]
     public class PnIDRevitClassMapping
     {
         [XmlElement("ClassMapping")]
@@ -48,7 +47,7 @@ namespace PnIDModeler
         public string PnIDClassName { get; set; }
 
         [XmlAttribute]
-        public string RevitFamilyName { get; set; }
+        public string FamilyName { get; set; }
 
         [XmlElement("PropertyMapping")]
         public List<PnIdRevitPropertyMapping> PropertyMappings { get; set; } = new List<PnIdRevitPropertyMapping>();
@@ -64,7 +63,7 @@ namespace PnIDModeler
         public string PnIDPropertyName { get; set; }
 
         [XmlAttribute]
-        public string RevitParameterName { get; set; }
+        public string ParameterName { get; set; }
 
         [XmlAttribute]
         public CompareType CompareType { get; set; }

@@ -190,7 +190,7 @@ namespace PnIDModeler.Resources
         }
 
         /// <summary>
-        /// Looks up a localized string similar to There are no BIM 360 projects in this hub that you can access. Ask a project administrator to add you to a project.
+        /// Looks up a localized string similar to There are no projects in this hub that you can access. Ask a project administrator to add you to a project.
         /// </summary>
         public static string NoBIM360ProjectErrorDetail
         {
@@ -201,7 +201,7 @@ namespace PnIDModeler.Resources
         }
 
         /// <summary>
-        /// Looks up a localized string similar to No BIM 360 projects found
+        /// Looks up a localized string similar to No projects found
         /// </summary>
         public static string NoBIM360ProjectErrorTitle
         {
@@ -234,7 +234,7 @@ namespace PnIDModeler.Resources
         }
 
         /// <summary>
-        /// Looks up a localized string similar to Your account is not a member of any BIM 360 hub. Ask a hub administrator to invite you.
+        /// Looks up a localized string similar to Your account is not a member of any hub. Ask a hub administrator to invite you.
         /// </summary>
         public static string NoHubErrorDetail
         {
