@@ -14,12 +14,11 @@ namespace PnIDModeler
     public partial class ESW_ContentControl : UserControl
     {
         /// <summary>
-        /// Shows the modeler's current page; the XAML's data templates pick each page's view.
+        /// The content control has no code-behind logic; its layout comes from the XAML.
         /// </summary>
         public ESW_ContentControl()
         {
             InitializeComponent();
-            DataContext = ClientApp.ModelerViewModel;
         }
     }
 }
