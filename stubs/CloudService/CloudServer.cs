@@ -1,5 +1,5 @@
 // Stand-in for the cloud services (P360 OData and API, derivative thumbnails, plant projects,
-// plant notification, OSS): one HttpListener answering protocol.md from a JSON data file.
+// plant notification, OSS): one HttpListener answering from a JSON data file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,14 +17,11 @@ namespace CloudService
     /// <summary>One request as the server received it, recorded before the authorization check.</summary>
     public sealed class ReceivedRequest
     {
-        public ReceivedRequest(string method, string pathAndQuery, string authorization)
+        public ReceivedRequest(string pathAndQuery, string authorization)
         {
-            Method = method;
             PathAndQuery = pathAndQuery;
             Authorization = authorization;
         }
-
-        public string Method { get; }
 
         /// <summary>The raw request target, e.g. "/odata/Projects('P1')?$expand=Documents".</summary>
         public string PathAndQuery { get; }
@@ -165,7 +162,7 @@ namespace CloudService
             HttpListenerRequest request = context.Request;
             string auth = request.Headers["Authorization"];
             lock (m_requests)
-                m_requests.Add(new ReceivedRequest(request.HttpMethod, request.RawUrl, auth));
+                m_requests.Add(new ReceivedRequest(request.RawUrl, auth));
             Reply reply;
             try
             {
@@ -221,14 +218,9 @@ namespace CloudService
                 return OData(path, query, self, rawQuery);
             }
             if (service == "api" && parts.Length == 3 && parts[1] == "CheckOutProjectItems" && method == "POST")
-            {
-                string body;
-                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                    body = reader.ReadToEnd();
-                return CheckOut(Uri.UnescapeDataString(parts[2]), body);
-            }
+                return CheckOut(Uri.UnescapeDataString(parts[2]));
             if (service == "derivativeservice" && parts.Length == 4 && parts[1] == "v2" && parts[2] == "thumbnails" && method == "GET")
-                return Thumbnail(query);
+                return new Reply { ContentType = "image/png", Body = Png.Blank };
             if (service == "plant-projects" && parts.Length >= 2 && parts[1] == "hubs" && method == "GET")
             {
                 if (parts.Length == 2)
@@ -306,18 +298,13 @@ namespace CloudService
             string orderText;
             if (query.TryGetValue("$orderby", out orderText) && orderText.Trim().Length > 0)
             {
-                string[] words = orderText.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                var comparer = Comparer<object>.Create(ODataFilter.Compare);
-                Func<JObject, object> keyOf = e => ODataFilter.ValueOf(e[words[0]]);
-                items = words.Length > 1 && words[1].Equals("desc", StringComparison.OrdinalIgnoreCase)
-                    ? items.OrderByDescending(keyOf, comparer)
-                    : items.OrderBy(keyOf, comparer);
+                items = items.OrderBy(e => ODataFilter.ValueOf(e[orderText.Trim()]), Comparer<object>.Create(ODataFilter.Compare));
             }
             List<JObject> all = items.ToList();
             int skip = 0;
             string skipText;
-            if (query.TryGetValue("$skiptoken", out skipText) && (!int.TryParse(skipText, out skip) || skip < 0))
-                throw new ServiceException(400, "Bad $skiptoken '" + skipText + "'");
+            if (query.TryGetValue("$skiptoken", out skipText))
+                skip = int.Parse(skipText, CultureInfo.InvariantCulture);
 
             var result = new JObject
             {
@@ -455,16 +442,8 @@ namespace CloudService
 
         /// <summary>The project's items: a zip with a ".projectitemsinfo" JSON entry for API
         /// version 1, else {"Items":[...]}.</summary>
-        private Reply CheckOut(string projectId, string body)
+        private Reply CheckOut(string projectId)
         {
-            try
-            {
-                JObject.Parse(body);
-            }
-            catch (JsonException e)
-            {
-                throw new ServiceException(400, "The body is not sync metadata JSON: " + e.Message);
-            }
             JObject project = Find(Array("Projects"), projectId, "Project");
             var items = project["ProjectItems"] as JArray ?? new JArray();
             if (ApiVersion != 1)
@@ -474,20 +453,6 @@ namespace CloudService
             using (var writer = new StreamWriter(archive.CreateEntry(".projectitemsinfo").Open(), new UTF8Encoding(false)))
                 writer.Write(items.ToString(Formatting.None));
             return new Reply { ContentType = "application/zip", Body = zip.ToArray() };
-        }
-
-        private static Reply Thumbnail(Dictionary<string, string> query)
-        {
-            return new Reply { ContentType = "image/png", Body = Png.Blank(Size(query, "width"), Size(query, "height")) };
-        }
-
-        private static int Size(Dictionary<string, string> query, string name)
-        {
-            string text;
-            int value = 200;
-            if (query.TryGetValue(name, out text) && (!int.TryParse(text, out value) || value < 1 || value > 4096))
-                throw new ServiceException(400, "Bad " + name + " '" + text + "'");
-            return value;
         }
 
         private Reply Hubs()

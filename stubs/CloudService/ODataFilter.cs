@@ -1,5 +1,5 @@
-// Stand-in for the cloud OData service's query engine: parses and evaluates the $filter subset of
-// protocol.md (eq, ne, and, or, parentheses, startswith, any, string/number/bool/null literals).
+// Stand-in for the cloud OData service's query engine: parses and evaluates the $filter forms the
+// add-in sends (eq, and, startswith, any with a lambda, string/number/null literals).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,7 +67,7 @@ namespace CloudService
         public static Func<FilterScope, bool> Parse(string text)
         {
             var parser = new ODataFilter(text);
-            var expr = parser.Or();
+            var expr = parser.And();
             if (parser.m_pos != parser.m_toks.Count)
                 throw new FormatException("Unexpected '" + parser.m_toks[parser.m_pos].Text + "' in $filter");
             return s => Truth(expr(s));
@@ -106,7 +106,7 @@ namespace CloudService
             return string.CompareOrdinal(AsText(a), AsText(b));
         }
 
-        /// <summary>The plain value of a JSON token: string, double, bool, null, or the token itself for objects and arrays.</summary>
+        /// <summary>The plain value of a JSON token: string, double, null, or the token itself for objects and arrays.</summary>
         public static object ValueOf(JToken t)
         {
             var v = t as JValue;
@@ -116,8 +116,6 @@ namespace CloudService
                 return null;
             if (v.Type == JTokenType.Integer || v.Type == JTokenType.Float)
                 return Convert.ToDouble(v.Value, CultureInfo.InvariantCulture);
-            if (v.Type == JTokenType.Boolean)
-                return (bool)v.Value;
             return Convert.ToString(v.Value, CultureInfo.InvariantCulture);
         }
 
@@ -134,8 +132,6 @@ namespace CloudService
 
         private static string AsText(object o)
         {
-            if (o is bool)
-                return (bool)o ? "true" : "false";
             if (o is double)
                 return ((double)o).ToString("R", CultureInfo.InvariantCulture);
             return o.ToString();
@@ -144,18 +140,6 @@ namespace CloudService
         private static bool Truth(object o)
         {
             return o is bool && (bool)o;
-        }
-
-        private Func<FilterScope, object> Or()
-        {
-            var left = And();
-            while (Accept("or", 'i'))
-            {
-                var a = left;
-                var b = And();
-                left = s => Truth(a(s)) || Truth(b(s));
-            }
-            return left;
         }
 
         private Func<FilterScope, object> And()
@@ -178,22 +162,11 @@ namespace CloudService
                 var right = Primary();
                 return s => Compare(left(s), right(s)) == 0;
             }
-            if (Accept("ne", 'i'))
-            {
-                var right = Primary();
-                return s => Compare(left(s), right(s)) != 0;
-            }
             return left;
         }
 
         private Func<FilterScope, object> Primary()
         {
-            if (Accept("("))
-            {
-                var inner = Or();
-                Expect(")");
-                return inner;
-            }
             Tok t = Next();
             if (t.Kind == 's')
                 return s => t.Text;
@@ -204,20 +177,15 @@ namespace CloudService
             }
             if (t.Kind != 'i')
                 throw new FormatException("Unexpected '" + t.Text + "' in $filter");
-            if (t.Text == "true" || t.Text == "false")
-            {
-                object flag = t.Text == "true";
-                return s => flag;
-            }
             if (t.Text == "null")
                 return s => null;
             if (Accept("("))
             {
                 if (t.Text != "startswith")
                     throw new FormatException("Unknown function '" + t.Text + "' in $filter");
-                var a = Or();
+                var a = Primary();
                 Expect(",");
-                var b = Or();
+                var b = Primary();
                 Expect(")");
                 return s =>
                 {
@@ -238,21 +206,16 @@ namespace CloudService
             return s => ValueOf(Resolve(s, names));
         }
 
-        /// <summary>Parses the rest of "path/any(v: body)" or "path/any()".</summary>
+        /// <summary>Parses the rest of "path/any(v: body)".</summary>
         private Func<FilterScope, object> Any(List<string> path)
         {
-            string variable = null;
-            Func<FilterScope, object> body = null;
-            if (!Accept(")"))
-            {
-                Tok v = Next();
-                if (v.Kind != 'i')
-                    throw new FormatException("Lambda variable expected in any()");
-                variable = v.Text;
-                Expect(":");
-                body = Or();
-                Expect(")");
-            }
+            Tok v = Next();
+            if (v.Kind != 'i')
+                throw new FormatException("Lambda variable expected in any()");
+            string variable = v.Text;
+            Expect(":");
+            var body = And();
+            Expect(")");
             return s =>
             {
                 JObject parent = path.Count == 1 ? s.Entity : Resolve(s, path.Take(path.Count - 1).ToList()) as JObject;
@@ -260,8 +223,6 @@ namespace CloudService
                     return false;
                 foreach (JObject item in s.Navigate(parent, path[path.Count - 1]))
                 {
-                    if (body == null)
-                        return true;
                     s.Vars[variable] = item;
                     bool hit = Truth(body(s));
                     s.Vars.Remove(variable);

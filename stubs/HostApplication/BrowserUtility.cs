@@ -4,12 +4,10 @@ namespace Autodesk.Revit.UI
 {
     public static class BrowserUtility
     {
-        /// <summary>Set by the host (or a test) while a journal is replayed; false by default.</summary>
-        public static bool JournalReplaying { get; set; }
-
+        /// <summary>No journal is replayed here.</summary>
         public static bool IsJournalReplaying()
         {
-            return JournalReplaying;
+            return false;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Autodesk.Http.OAuth.Implementation
 
         public DesktopRequestSigner(Func<string> tokenProvider)
         {
-            m_tokenProvider = tokenProvider ?? throw new ArgumentNullException(nameof(tokenProvider));
+            m_tokenProvider = tokenProvider;
         }
 
         public void Sign(HttpRequestMessage request)

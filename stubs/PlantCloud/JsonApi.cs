@@ -10,8 +10,6 @@ namespace Autodesk.JsonApi.Model
 {
     public class ApiResource
     {
-        public string Type { get; set; }
-        public string Id { get; set; }
         /// <summary>Primitive values as .NET values; objects and arrays as JToken.</summary>
         public IDictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
     }
@@ -79,11 +77,7 @@ namespace Autodesk.JsonApi.Serialization
         {
             if (!(item is JObject obj))
                 throw new JsonSerializationException("A JSON:API resource must be an object.");
-            ApiResource resource = new ApiResource
-            {
-                Type = (string)obj["type"],
-                Id = (string)obj["id"],
-            };
+            ApiResource resource = new ApiResource();
             if (obj["attributes"] is JObject attributes)
             {
                 foreach (JProperty property in attributes.Properties())

@@ -91,8 +91,8 @@ namespace Autodesk.Plant.Projects.Client
 
         internal PlantProjectsClient(RestClientOptions projectOptions, RestClientOptions ossOptions)
         {
-            m_projectOptions = projectOptions ?? throw new ArgumentNullException(nameof(projectOptions));
-            m_ossOptions = ossOptions ?? throw new ArgumentNullException(nameof(ossOptions));
+            m_projectOptions = projectOptions;
+            m_ossOptions = ossOptions;
         }
 
         public Task<JsonApiResponse> GetA360Hubs(CancellationToken cancellationToken)
@@ -159,7 +159,7 @@ namespace Autodesk.Plant.Notification.Client
 
         internal PlantNotificationClient(RestClientOptions options)
         {
-            m_options = options ?? throw new ArgumentNullException(nameof(options));
+            m_options = options;
         }
 
         public async Task<PlantNotificationJob> GetJob(string jobId)

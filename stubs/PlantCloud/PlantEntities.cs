@@ -19,7 +19,6 @@ namespace Autodesk.Plant.Common.Entities
     /// <summary>A background job; Status is "Pending", "Completed" or "Failed".</summary>
     public class PlantNotificationJob
     {
-        public string Id { get; set; }
         public string Status { get; set; }
         /// <summary>The job's result, as a string (for hub projects: a JSON:API document).</summary>
         public string Data { get; set; }

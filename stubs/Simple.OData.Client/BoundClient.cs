@@ -17,7 +17,6 @@ namespace Simple.OData.Client
     {
         private readonly ODataClient m_client;
         private readonly List<string> m_segments;
-        private bool m_endsWithKey;
         private string m_filter;
         private readonly List<string> m_expand = new List<string>();
         private string m_orderBy;
@@ -29,11 +28,10 @@ namespace Simple.OData.Client
             m_segments = new List<string> { collectionName };
         }
 
-        private BoundClient(ODataClient client, List<string> segments, bool endsWithKey)
+        private BoundClient(ODataClient client, List<string> segments)
         {
             m_client = client;
             m_segments = segments;
-            m_endsWithKey = endsWithKey;
         }
 
         /// <summary>Addresses one entity of the current collection: Name('key').</summary>
@@ -42,7 +40,6 @@ namespace Simple.OData.Client
             string text = Convert.ToString(key, System.Globalization.CultureInfo.InvariantCulture);
             int last = m_segments.Count - 1;
             m_segments[last] = string.Format("{0}('{1}')", m_segments[last], Uri.EscapeDataString(text.Replace("'", "''")));
-            m_endsWithKey = true;
             return this;
         }
 
@@ -52,34 +49,22 @@ namespace Simple.OData.Client
             return NavigateTo<U>(ODataExpression.MemberPath(member.Body, member.Parameters[0]));
         }
 
-        /// <summary>Follows a single-valued navigation property.</summary>
-        public BoundClient<U> NavigateTo<U>(Expression<Func<T, U>> member)
-        {
-            return NavigateTo<U>(ODataExpression.MemberPath(member.Body, member.Parameters[0]));
-        }
-
         /// <summary>Follows the navigation property called <paramref name="name"/>.</summary>
         public BoundClient<U> NavigateTo<U>(string name)
         {
-            return new BoundClient<U>(m_client, new List<string>(m_segments) { name }, false);
+            return new BoundClient<U>(m_client, new List<string>(m_segments) { name });
         }
 
         /// <summary>Reads the same resource as the derived type U; adds no URL segment.</summary>
         public BoundClient<U> As<U>()
         {
-            var next = new BoundClient<U>(m_client, new List<string>(m_segments), m_endsWithKey);
-            next.m_filter = m_filter;
-            next.m_expand.AddRange(m_expand);
-            next.m_orderBy = m_orderBy;
-            next.m_propertiesMember = m_propertiesMember;
-            return next;
+            return new BoundClient<U>(m_client, new List<string>(m_segments));
         }
 
         /// <summary>Sets $filter from a predicate; captured values are evaluated now.</summary>
         public BoundClient<T> Filter(Expression<Func<T, bool>> filter)
         {
-            string text = ODataExpression.ToFilter(filter);
-            m_filter = m_filter == null ? text : string.Format("({0}) and ({1})", m_filter, text);
+            m_filter = ODataExpression.ToFilter(filter);
             return this;
         }
 
@@ -90,7 +75,7 @@ namespace Simple.OData.Client
             return this;
         }
 
-        /// <summary>Sets $orderby, e.g. "ParamOnLine" or "Name desc".</summary>
+        /// <summary>Sets $orderby, e.g. "ParamOnLine".</summary>
         public BoundClient<T> OrderBy(string orderBy)
         {
             m_orderBy = orderBy;
@@ -107,17 +92,10 @@ namespace Simple.OData.Client
             return this;
         }
 
-        /// <summary>
-        /// Reads one entity: the object itself when the path ends with a key, otherwise the first
-        /// entity of the feed (default when it is empty).
-        /// </summary>
+        /// <summary>Reads the one entity that the path's last key names.</summary>
         public async Task<T> FindEntryAsync()
         {
             JToken json = await m_client.GetJsonAsync(BuildUri()).ConfigureAwait(false);
-            if (!m_endsWithKey && json is JObject obj && obj["value"] is JArray array)
-                json = array.FirstOrDefault();
-            if (json == null || json.Type == JTokenType.Null)
-                return default(T);
             return (T)EntityReader.ReadObject((JObject)json, typeof(T), m_propertiesMember);
         }
 

@@ -59,8 +59,6 @@ namespace Simple.OData.Client
         {
             if (token.Type == JTokenType.Null || token.Type == JTokenType.Undefined)
                 return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
-            if (type == typeof(object))
-                return ToClr(token);
             if (token is JArray array && type != typeof(string))
             {
                 Type element = ElementType(type);
@@ -69,12 +67,6 @@ namespace Simple.OData.Client
                     var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
                     foreach (JToken item in array)
                         list.Add(ReadValue(item, element));
-                    if (type.IsArray)
-                    {
-                        Array result = Array.CreateInstance(element, list.Count);
-                        list.CopyTo(result, 0);
-                        return result;
-                    }
                     if (type.IsAssignableFrom(list.GetType()))
                         return list;
                 }
@@ -86,8 +78,6 @@ namespace Simple.OData.Client
 
         private static Type ElementType(Type type)
         {
-            if (type.IsArray)
-                return type.GetElementType();
             Type enumerable = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>)
                 ? type
                 : type.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>));

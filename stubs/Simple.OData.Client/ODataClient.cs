@@ -36,20 +36,13 @@ namespace Simple.OData.Client
     /// <summary>Thrown when the service answers with a non-success status.</summary>
     public class WebRequestException : Exception
     {
-        public WebRequestException(HttpStatusCode code, string reasonPhrase, string response)
+        public WebRequestException(HttpStatusCode code, string reasonPhrase)
             : base(string.Format("{0} {1}", (int)code, reasonPhrase))
         {
             Code = code;
-            ReasonPhrase = reasonPhrase;
-            Response = response;
         }
 
         public HttpStatusCode Code { get; private set; }
-
-        public string ReasonPhrase { get; private set; }
-
-        /// <summary>The body of the error response.</summary>
-        public string Response { get; private set; }
     }
 
     public class ODataClient
@@ -85,9 +78,9 @@ namespace Simple.OData.Client
                 Settings.BeforeRequest?.Invoke(request);
                 using (var response = await m_http.SendAsync(request).ConfigureAwait(false))
                 {
-                    string body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode)
-                        throw new WebRequestException(response.StatusCode, response.ReasonPhrase, body);
+                        throw new WebRequestException(response.StatusCode, response.ReasonPhrase);
+                    string body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                     // Dates stay strings so that open properties hold plain JSON values.
                     using (var reader = new JsonTextReader(new StringReader(body)) { DateParseHandling = DateParseHandling.None })
                         return JToken.ReadFrom(reader);

@@ -46,12 +46,10 @@ namespace Simple.OData.Client
                 switch (binary.NodeType)
                 {
                     case ExpressionType.Equal: op = "eq"; break;
-                    case ExpressionType.NotEqual: op = "ne"; break;
                     case ExpressionType.AndAlso: op = "and"; break;
-                    case ExpressionType.OrElse: op = "or"; break;
                     default: throw new NotSupportedException("Unsupported operator in filter: " + binary.NodeType);
                 }
-                return string.Format("{0} {1} {2}", Operand(binary.Left, binary.NodeType, root), op, Operand(binary.Right, binary.NodeType, root));
+                return string.Format("{0} {1} {2}", Write(binary.Left, root), op, Write(binary.Right, root));
             }
             if (e is MethodCallExpression call)
             {
@@ -65,16 +63,6 @@ namespace Simple.OData.Client
                 }
             }
             return Path(e, root);
-        }
-
-        /// <summary>An operand of a binary operator, in parentheses when it is another and/or.</summary>
-        private static string Operand(Expression e, ExpressionType parent, ParameterExpression root)
-        {
-            string text = Write(e, root);
-            ExpressionType type = StripConvert(e).NodeType;
-            if ((type == ExpressionType.AndAlso || type == ExpressionType.OrElse) && type != parent)
-                return "(" + text + ")";
-            return text;
         }
 
         /// <summary>
@@ -110,8 +98,6 @@ namespace Simple.OData.Client
         {
             if (value == null)
                 return "null";
-            if (value is bool flag)
-                return flag ? "true" : "false";
             if (value is byte || value is sbyte || value is short || value is ushort || value is int || value is uint
                 || value is long || value is ulong || value is float || value is double || value is decimal)
                 return ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture);

@@ -25,8 +25,7 @@ namespace UIFrameworkServices
         public static bool Match(List<string> candidates, string keyword)
         {
             var words = Words(keyword);
-            return candidates != null && candidates.Any(c => c != null
-                && words.All(w => c.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
+            return candidates.Any(c => words.All(w => c.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
         }
 
         /// <summary>Every place of the text that a word of the keyword covers, in order, merged where they touch.</summary>

@@ -9,12 +9,10 @@ namespace PnIDModeler.ViewModels
     public class RelayCommand : ICommand
     {
         private readonly Action<object> _execute;
-        private readonly Predicate<object> _canExecute;
 
-        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+        public RelayCommand(Action<object> execute)
         {
             _execute = execute;
-            _canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged
@@ -25,7 +23,7 @@ namespace PnIDModeler.ViewModels
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute(parameter);
+            return true;
         }
 
         public void Execute(object parameter)
