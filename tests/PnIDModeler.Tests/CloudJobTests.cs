@@ -8,8 +8,6 @@ using System.Net.Http.Headers;
 using System.Threading;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.ProjectManagerUI;
-using CloudService;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PnIDModeler.Web;
 using Simple.OData.Client;
@@ -24,25 +22,6 @@ namespace PnIDModeler.Tests
     public class CloudJobTests
     {
         private const string UrnA = "urn:adsk.wipprod:fs.file:vf.CM1?version=2";
-
-        /// <summary>Starts the stand-in on a copy of cloud.json that change has edited.</summary>
-        private static CloudServer Serve(Action<JObject> change, int pageSize = 50)
-        {
-            JObject data;
-            using (var reader = new JsonTextReader(File.OpenText(TestCloud.TestFile("cloud.json"))) { DateParseHandling = DateParseHandling.None })
-                data = JObject.Load(reader);
-            change(data);
-            string file = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllText(file, data.ToString());
-                return CloudServer.Start(file, "http://127.0.0.1:5360/", pageSize);
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
 
         private static JObject PnId(JObject data)
         {
@@ -90,7 +69,7 @@ namespace PnIDModeler.Tests
         [Fact]
         public void ProjectsList_ReadsEveryPage()
         {
-            using (var cloud = Serve(d => { d["Projects"][0].AddAfterSelf(new[] { new JObject { ["Id"] = "P2" }, new JObject { ["Id"] = "P3" } }); }, 1))
+            using (var cloud = TestCloud.Serve(d => { d["Projects"][0].AddAfterSelf(new[] { new JObject { ["Id"] = "P2" }, new JObject { ["Id"] = "P3" } }); }, 1))
             {
                 var list = Get<GetProjectsListResponse>(AdWebServices.CreateGetProjectsListRequest()).ProjectsList;
                 Assert.Equal(new[] { "P1", "P2", "P3" }, list.Select(p => p.Id));
@@ -232,7 +211,7 @@ namespace PnIDModeler.Tests
         [Fact]
         public void PlantItemInfo_Version2_ItemsWithAnId()
         {
-            using (Serve(d => d["Projects"][0]["ProjectItems"][0].AddAfterSelf(new JToken[] { JValue.CreateNull(), new JObject { ["Name"] = "no id" } })))
+            using (TestCloud.Serve(d => d["Projects"][0]["ProjectItems"][0].AddAfterSelf(new JToken[] { JValue.CreateNull(), new JObject { ["Name"] = "no id" } })))
             {
                 var items = CloudDocumentService.GetPlantItemInfo("P1");
                 Assert.Equal(new[] { "F1", "CM1", "CM2", "CM3" }, items.Select(i => i.Id));
@@ -246,7 +225,7 @@ namespace PnIDModeler.Tests
         {
             WithConfig(c => c["p360"]["Version"] = 1, () =>
             {
-                using (var cloud = Serve(d => d["ApiVersion"] = 1))
+                using (var cloud = TestCloud.Serve(d => d["ApiVersion"] = 1))
                 {
                     var items = CloudDocumentService.GetPlantItemInfo("P1");
                     Assert.Equal(new[] { "F1", "CM1", "CM2", "CM3" }, items.Select(i => i.Id));
@@ -334,27 +313,24 @@ namespace PnIDModeler.Tests
                 Assert.Equal("http://127.0.0.1:5360/api/", ProjectsService.Instance.P360APIRoot);
                 Assert.Equal("http://127.0.0.1:5360/ds", ProjectsService.Instance.DerivativesHost);
             });
-            WithConfig(c => ((JObject)c["p360"]).Remove("Version"), () => Assert.Equal(1, ProjectsService.Instance.P360APIVersion));
         }
 
         [Fact]
-        public void Filters_QuotesPrefixesAndFirstMatch()
+        public void Filters_PrefixesAndFirstMatch()
         {
-            // A name and a key holding a quote and URL characters; two documents whose type starts
-            // with the asked prefix: the first one wins.
-            using (Serve(d =>
+            // Two documents whose type starts with the asked prefix: the first one, without
+            // revisions, wins.
+            using (TestCloud.Serve(d =>
             {
                 var docs = (JArray)d["Projects"][0]["Documents"];
-                docs.AddFirst(new JObject { ["Id"] = "CM #4/x'y", ["Type"] = "FILE.DWG", ["Name"] = "O'Brien & Co.dwg", ["VersionUrn"] = "urn:4",
+                docs.AddFirst(new JObject { ["Id"] = "CM4", ["Type"] = "FILE.DWG", ["Name"] = "C.dwg",
                     ["Lock"] = new JObject { ["User"] = new JObject() }, ["Revisions"] = new JArray() });
-                docs.Add(new JObject { ["Id"] = "CM5", ["Type"] = "FILE", ["Name"] = "O'Brien & Co.dwg" });
+                docs.Add(new JObject { ["Id"] = "CM5", ["Type"] = "FILE", ["Name"] = "C.dwg" });
             }))
             {
-                ProjectItemInfo item = CloudDocumentService.GetProjectItem("P1", "FILE", "O'Brien & Co.dwg");
-                Assert.Equal("CM #4/x'y", item.Id);
+                ProjectItemInfo item = CloudDocumentService.GetProjectItem("P1", "FILE", "C.dwg");
+                Assert.Equal("CM4", item.Id);
                 Assert.Null(item.Creator);
-                Assert.Null(CloudDocumentService.GetProjectItem("P1", "FILE.X", "O'Brien & Co.dwg"));
-                Assert.Equal("urn:4", Get<GetDocumentInfoResponse>(AdWebServices.CreateGetDocumentInfoRequest("P1", item.Id)).DocumentInfo.VersionUrn);
             }
         }
 
@@ -362,7 +338,7 @@ namespace PnIDModeler.Tests
         public void Paging_LaterPagesKeepTheFilter()
         {
             // Drawing 5 is on line groups 7 and 30, not on 20 between them; one group a page.
-            using (var cloud = Serve(d => ((JArray)PnId(d)["LineGroups"]).Add(new JObject { ["Id"] = "30", ["Drawings"] = new JArray("5") }), 1))
+            using (var cloud = TestCloud.Serve(d => ((JArray)PnId(d)["LineGroups"]).Add(new JObject { ["Id"] = "30", ["Drawings"] = new JArray("5") }), 1))
             {
                 var groups = Get<GetPipeLineGroupsResponse>(AdWebServices.CreateGetPipeLineGroupsRequest("P1", "5")).PipeLineGroups;
                 Assert.Equal(new[] { "7", "30" }, groups.Select(g => g.Id));

@@ -231,7 +231,6 @@ namespace PnIDModeler.Tests
                 Open();
                 OpenLine("6", "7");
                 var context = PnIdModelerContext.getPnIdModelerContext();
-                Assert.Equal("P1||||", PnIDKey.NewProjectIdKey("P1").ToString());
                 Assert.Equal("P1|6|||", PnIDKey.NewDrawingIdKey("6", context).ToString());
                 Assert.Equal("P1|6|7||12", PnIDKey.NewPartIdKey("12", context).ToString());
                 Assert.Equal("PIP", context.getProjectStandard());

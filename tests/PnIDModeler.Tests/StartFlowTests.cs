@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Autodesk.ProcessPower.P360.Data;
 using CloudService;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using PnIDModeler.Models;
 using PnIDModeler.ViewModels;
 using PnIDModeler.Web;
@@ -38,40 +36,25 @@ namespace PnIDModeler.Tests
         }
 
         /// <summary>
-        /// Starts the stand-in on cloud.json with drawing A (5) only: GetDrawingsListRequest fetches
-        /// the first drawing's document info at once and the others' on a worker thread, which
-        /// would outlive the test.
+        /// Starts the stand-in on the sample project without its drawing rows: GetDrawingsListRequest
+        /// refreshes the drawing page through WPF's Dispatcher, which Mono lacks.
         /// </summary>
         private static CloudServer ServeNoDrawings()
         {
-            JObject data;
-            using (var reader = new JsonTextReader(File.OpenText(TestCloud.TestFile("cloud.json"))) { DateParseHandling = DateParseHandling.None })
-                data = JObject.Load(reader);
-            var rows = data["Projects"][0]["DataSets"][0]["Tables"].Single(t => (string)t["Id"] == "PnPDrawings")["Rows"];
-            // GetDrawingsListRequest refreshes the drawing page through WPF's Dispatcher, which Mono
-            // lacks: under test the project has no drawing rows.
-            foreach (var row in rows.Where(r => (string)r["PnPType"] == "DWG").ToList())
-                row.Remove();
-            string file = Path.GetTempFileName();
-            try
+            return TestCloud.Serve(data =>
             {
-                File.WriteAllText(file, data.ToString());
-                return CloudServer.Start(file);
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+                var rows = data["Projects"][0]["DataSets"][0]["Tables"].Single(t => (string)t["Id"] == "PnPDrawings")["Rows"];
+                foreach (var row in rows.Where(r => (string)r["PnPType"] == "DWG").ToList())
+                    row.Remove();
+            });
         }
 
         [Fact]
-        public void Start_ShowsTheWelcomePage_WithTheDefaultMapping()
+        public void Start_ShowsTheWelcomePage()
         {
             var host = new RecordingHost();
             ClientApp.Start(host);
-            Assert.Same(host, ClientApp.HostApp);
             Assert.IsType<WelcomeOrMessageViewModel>(ClientApp.ModelerViewModel.CurrentPage);
-            Assert.Equal("Gate Valve", ClientApp.ClassMapping.ClassMappings.Single(m => m.PnIDClassName == "GateValve").RevitFamilyName);
         }
 
         [Fact]

@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Imaging;
 using CloudService;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PnIDModeler.ViewModels;
 
 namespace PnIDModeler.Tests
 {
     /// <summary>
-    /// The cloud stand-in on the address the shipped PnPCloudConfig.json names, serving the tests'
-    /// data file (or another one beside the tests).
+    /// The cloud stand-in on the address the shipped PnPCloudConfig.json names, serving its sample
+    /// data file, as it is or edited by a test.
     /// </summary>
     public static class TestCloud
     {
@@ -18,9 +20,28 @@ namespace PnIDModeler.Tests
             return Path.Combine(Path.GetDirectoryName(typeof(TestCloud).Assembly.Location), name);
         }
 
-        public static CloudServer Start(string dataFile = "cloud.json", int pageSize = 50)
+        public static CloudServer Start(int pageSize = 50)
         {
-            return CloudServer.Start(TestFile(dataFile), "http://127.0.0.1:5360/", pageSize);
+            return CloudServer.Start(TestFile("data.json"), "http://127.0.0.1:5360/", pageSize);
+        }
+
+        /// <summary>Starts the stand-in on a copy of the sample data that change has edited.</summary>
+        public static CloudServer Serve(Action<JObject> change, int pageSize = 50)
+        {
+            JObject data;
+            using (var reader = new JsonTextReader(File.OpenText(TestFile("data.json"))) { DateParseHandling = DateParseHandling.None })
+                data = JObject.Load(reader);
+            change(data);
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, data.ToString());
+                return CloudServer.Start(file, "http://127.0.0.1:5360/", pageSize);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 
