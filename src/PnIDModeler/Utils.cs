@@ -27,7 +27,7 @@ namespace PnIDModeler
         public static void OverwriteFileForced(string source, string destination)
         {
             if (File.Exists(destination))
-                File.SetAttributes(destination, File.GetAttributes(destination) & ~FileAttributes.ReadOnly);
+                SetFileReadOnly(destination, false);
             File.Copy(source, destination, true);
         }
 

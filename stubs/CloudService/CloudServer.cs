@@ -97,8 +97,6 @@ namespace CloudService
         /// <summary>Loads the data file and starts answering on prefix, paging collections at pageSize.</summary>
         public static CloudServer Start(string dataFile, string prefix = "http://127.0.0.1:5360/", int pageSize = 50)
         {
-            if (pageSize < 1)
-                throw new ArgumentOutOfRangeException(nameof(pageSize));
             JObject data;
             using (var reader = new JsonTextReader(File.OpenText(dataFile)) { DateParseHandling = DateParseHandling.None })
                 data = JObject.Load(reader);

@@ -34,8 +34,8 @@ namespace Autodesk.JsonApi.Serialization
     }
 
     /// <summary>
-    /// Reads a JSON:API document, whose "data" is an array of resources or a single resource,
-    /// into an ApiDocument. Read only.
+    /// Reads a JSON:API document, whose "data" is an array of resources, into an ApiDocument.
+    /// Read only.
     /// </summary>
     public class DocumentJsonConverter : JsonConverter
     {
@@ -48,23 +48,9 @@ namespace Autodesk.JsonApi.Serialization
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            JToken token = JToken.Load(reader);
-            if (token.Type == JTokenType.Null)
-                return null;
-            if (!(token is JObject root))
-                throw new JsonSerializationException("A JSON:API document must be an object.");
-
             ApiDocument document = new ApiDocument();
-            JToken data = root["data"];
-            if (data is JArray array)
-            {
-                foreach (JToken item in array)
-                    document.Resources.Add(ReadResource(item));
-            }
-            else if (data is JObject)
-            {
-                document.Resources.Add(ReadResource(data));
-            }
+            foreach (JObject item in JObject.Load(reader)["data"])
+                document.Resources.Add(ReadResource(item));
             return document;
         }
 
@@ -73,12 +59,10 @@ namespace Autodesk.JsonApi.Serialization
             throw new NotSupportedException();
         }
 
-        private static ApiResource ReadResource(JToken item)
+        private static ApiResource ReadResource(JObject item)
         {
-            if (!(item is JObject obj))
-                throw new JsonSerializationException("A JSON:API resource must be an object.");
             ApiResource resource = new ApiResource();
-            if (obj["attributes"] is JObject attributes)
+            if (item["attributes"] is JObject attributes)
             {
                 foreach (JProperty property in attributes.Properties())
                     resource.Attributes[property.Name] = property.Value is JValue value ? value.Value : property.Value;

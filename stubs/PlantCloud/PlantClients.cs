@@ -32,11 +32,9 @@ namespace Autodesk.Http
 
         internal static HttpRequestMessage Get(RestClientOptions options, string route)
         {
-            if (string.IsNullOrEmpty(options.BaseAddress))
-                throw new InvalidOperationException("RestClientOptions.BaseAddress is not set.");
             string baseAddress = options.BaseAddress.EndsWith("/") ? options.BaseAddress : options.BaseAddress + "/";
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, new Uri(new Uri(baseAddress), route));
-            if (options.SignerType == RequestSignerType.Custom && options.CustomSigner != null)
+            if (options.SignerType == RequestSignerType.Custom)
                 options.CustomSigner.Sign(request);
             return request;
         }

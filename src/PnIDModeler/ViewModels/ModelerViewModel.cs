@@ -93,12 +93,12 @@ namespace PnIDModeler.ViewModels
         }
 
         /// <summary>
-        /// The line list and the viewer page follow the displayed drawing.
+        /// The line list (rebuilt from the displayed drawing) and the viewer page follow the
+        /// displayed drawing.
         /// </summary>
         private void ShowDrawing(DrawingInfoViewModel drawing)
         {
-            var context = PnIdModelerContext.getPnIdModelerContext();
-            ((LineSelectionViewModel)_ViewerPanelViewModel.Panels[0]).LineCollection = context.getLineInfoList(PnIDKey.NewDrawingIdKey(drawing.DrawingId, context));
+            ((LineSelectionViewModel)_ViewerPanelViewModel.Panels[0]).LineCollection = null;
             if (drawing.ViewerURN != _ViewerPanelViewModel.JavaScriptInteractor.NewUrn)
                 _ViewerPanelViewModel.JavaScriptInteractor.changeDrawing(drawing.ViewerURN, string.Empty);
         }

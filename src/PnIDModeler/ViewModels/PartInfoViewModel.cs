@@ -51,12 +51,12 @@ namespace PnIDModeler.ViewModels
 
         public string PartTag
         {
-            get { return GetProperty("Tag"); }
+            get { return GetProperty(PartRow, "Tag"); }
         }
 
         public string ClassName
         {
-            get { return GetProperty("PnPClassName"); }
+            get { return GetProperty(PartRow, "PnPClassName"); }
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace PnIDModeler.ViewModels
         {
             get
             {
-                string type = GetProperty("Type");
+                string type = GetProperty(PartRow, "Type");
                 return string.IsNullOrEmpty(type) ? ClassName : type;
             }
         }
@@ -111,10 +111,10 @@ namespace PnIDModeler.ViewModels
             RaisePropertyChanged("IsConnected");
         }
 
-        private string GetProperty(string name)
+        private static string GetProperty(PnIdEntity row, string name)
         {
             object value;
-            if (PartRow.Properties != null && PartRow.Properties.TryGetValue(name, out value) && value != null)
+            if (row.Properties != null && row.Properties.TryGetValue(name, out value) && value != null)
                 return value.ToString();
             return string.Empty;
         }
@@ -125,9 +125,8 @@ namespace PnIDModeler.ViewModels
         /// </summary>
         private static PartRowType GetRowType(PnIdEntity row)
         {
-            object value;
-            string className = row.Properties != null && row.Properties.TryGetValue("PnPClassName", out value) && value != null ? value.ToString() : string.Empty;
-            string table = row.Properties != null && row.Properties.TryGetValue("PnPTable", out value) && value != null ? value.ToString() : string.Empty;
+            string className = GetProperty(row, "PnPClassName");
+            string table = GetProperty(row, "PnPTable");
             if (row is PnIdLine || className.IndexOf("LineSegment", StringComparison.OrdinalIgnoreCase) >= 0)
                 return PartRowType.PipeLines;
             if (className.IndexOf("Reducer", StringComparison.OrdinalIgnoreCase) >= 0)

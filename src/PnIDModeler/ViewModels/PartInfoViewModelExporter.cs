@@ -11,7 +11,6 @@ namespace PnIDModeler.ViewModels
         public string ClassName;
         public PartStatus MappingStatus;
 
-        private PartInfoViewModelExporter() { }
         public PartInfoViewModelExporter(PartInfoViewModel partInfoViewModel)
         {
             PartId = partInfoViewModel.PartId;
