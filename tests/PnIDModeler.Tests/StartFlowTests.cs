@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using Autodesk.ProcessPower.P360.Data;
+using Autodesk.ProcessPower.ProjectManagerUI;
 using CloudService;
 using PnIDModeler.Models;
+using PnIDModeler.Resources;
 using PnIDModeler.ViewModels;
 using PnIDModeler.Web;
 using Xunit;
@@ -14,8 +17,8 @@ namespace PnIDModeler.Tests
 {
     /// <summary>
     /// The start of the add-in as ClientApp joins it: the welcome page, the request for the
-    /// open-project dialog, and opening a project up to the drawing selection page. The dialog
-    /// itself is a WPF window and is not run here.
+    /// open-project dialog, and opening a project up to the drawing selection page. The dialog's
+    /// window is WPF and is not run here; its view model is.
     /// </summary>
     public class StartFlowTests : IDisposable
     {
@@ -110,6 +113,21 @@ namespace PnIDModeler.Tests
             await ClientApp.OpenProject(new ProjectInfo { Id = "P1", Name = "Sample Plant" });
             Assert.StartsWith("ReportError ", host.Calls.Last());
             Assert.IsType<WelcomeOrMessageViewModel>(ClientApp.ModelerViewModel.CurrentPage);
+        }
+
+        [Fact]
+        public void OpenProjectDialog_RefusedLicence_ShowsTheNoEntitlementPageWithItsLink()
+        {
+            ClientApp.HostApp = new RecordingHost();
+            var dialog = new P360OpenProjectDialogViewModel();
+            var errorPage = (P360OpenProject_ErrorMessageViewModel)dialog.Pages[3];
+            var changed = new List<string>();
+            errorPage.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            dialog.StartOpenProjectProcess();
+            Assert.Same(errorPage, dialog.CurrentPage);
+            Assert.Equal(ResourceMain.Close, errorPage.ButtonText);
+            Assert.Equal(Visibility.Visible, errorPage.C4RWarningVisibility);
+            Assert.Contains("C4RWarningVisibility", changed);
         }
 
         [Fact]

@@ -171,12 +171,16 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         #region Other Methods and Events
 
         /// <summary>
-        /// Maps a service error message to display text. Only the exact text "Forbidden" is
-        /// replaced by the localized forbidden message; any other message is shown unchanged. The
-        /// second parameter is accepted but ignored.
+        /// Maps a service error message to display text. An AggregateException from the task waits
+        /// is read through its first inner exception. Only the exact text "Forbidden" is replaced
+        /// by the localized forbidden message; any other message is shown unchanged. The second
+        /// parameter is accepted but ignored.
         /// </summary>
         internal static string DocumentExceptionMessage(Exception ex, bool bA360Proj = false)
         {
+            AggregateException aggregate = ex as AggregateException;
+            if (aggregate != null)
+                ex = aggregate.Flatten().InnerException ?? ex;
             if (ex.Message == "Forbidden")
             {
                 return ResourceMain.IDS_OOPS_MORE_INFO_FORBIDDEN;
@@ -346,9 +350,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         }
 
         /// <summary>
-        /// Returns an empty collection, not null, when the request fails or the response has the
-        /// wrong type. The failure is only journaled, so the caller cannot tell "no projects" from
-        /// "request failed".
+        /// Returns an empty collection, not null, when the response has the wrong type. A failed
+        /// request is journaled and rethrown, so the list worker shows it as an error instead of
+        /// "no projects".
         /// </summary>
         public ObservableCollection<ProjectInfo> FetchPlantProjectsList()
         {
@@ -368,6 +372,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             {
                 string exmsg = ex.Message;
                 ClientApp.HostApp.PnidJournalComment(MethodInfo.GetCurrentMethod().Name, exmsg);
+                throw;
             }
 
             return projList;

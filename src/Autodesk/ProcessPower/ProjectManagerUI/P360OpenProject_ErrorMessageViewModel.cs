@@ -37,8 +37,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         public ErrorType ErrType
         {
             get { return _errType; }
-            // Only ButtonText, the caption that depends on the type, gets a change notification.
-            set { _errType = value; RaisePropertyChanged("ButtonText"); }
+            // The caption and the link's visibility depend on the type, so both are announced.
+            set { _errType = value; RaisePropertyChanged("ButtonText"); RaisePropertyChanged("C4RWarningVisibility"); }
         }
 
         public string ButtonText

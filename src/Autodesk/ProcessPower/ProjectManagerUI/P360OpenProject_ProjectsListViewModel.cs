@@ -242,8 +242,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                         // selected project name
                         if (string.Compare(SelectedHub, AllHubs, true) == 0)
                         {
-                            // With all hubs and a named project, only the first hub holding that
-                            // name contributes. Same-named projects in other hubs are skipped.
+                            // With all hubs and a named project, every hub holding that name
+                            // contributes its projects.
                             foreach (var hubs in HubsProjectsDocProjects.Values) // projects hub
                             {
                                 if (hubs.ContainsKey(SelectedA360Project)) // at the selected project
@@ -252,7 +252,6 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                                     {
                                         listProjects.Add(aproject);
                                     }
-                                    break;
                                 }
                             }
                         }
