@@ -48,11 +48,10 @@ namespace PnIDModeler
                 Utils.CreateLocalFolder(Path.GetDirectoryName(fname), DateTime.Now);
                 // make sure we want to download that file. If the file was modified in the cloud, we want to get it.
                 // Typical scenario: P360 full sync and Plant Add-in short sync with same local sync folder
-                if ((pIteminfo.ModifiedAt.GetValueOrDefault() != (DateTimeOffset)File.GetLastWriteTimeUtc(fname)) && bOverride)
+                if (!bFileExist || ((pIteminfo.ModifiedAt.GetValueOrDefault() != (DateTimeOffset)File.GetLastWriteTimeUtc(fname)) && bOverride))
                 {
-                    // Reached only with bOverride set and a cloud time that differs from the local
-                    // write time. A missing local file reads as 1601-01-01 UTC, so it always
-                    // counts as changed.
+                    // Reached when the local file is missing, or with bOverride set and a cloud
+                    // time that differs from the local write time.
                     var ProjectsClient = ProjectsService.Instance.Client;
                     // Key parts are trimmed of spaces. The download lands in the temp folder under
                     // the item's bare file name, the same path that is copied and deleted below.

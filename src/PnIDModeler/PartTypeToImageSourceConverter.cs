@@ -222,10 +222,10 @@ namespace PnIDModeler
                     if (files != null && files.Count > 0)
                     {
                         var value = files[0];
-                        // A "Dark_" prefix is cut so the light icon of the pair is used. For
-                        // example "Dark_pump.png" becomes "pump.png".
-                        if (value.StartsWith("Dark_"))
-                            value = value.Substring(5);
+                        // A "Dark_" prefix on the file name is cut so the light icon of the pair
+                        // is used. For example ".../Dark_pump.png" becomes ".../pump.png".
+                        if (System.IO.Path.GetFileName(value).StartsWith("Dark_"))
+                            value = value.Remove(value.Length - System.IO.Path.GetFileName(value).Length, 5);
                         return value;
                     }
                 }

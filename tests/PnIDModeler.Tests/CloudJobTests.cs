@@ -143,12 +143,15 @@ namespace PnIDModeler.Tests
                 Assert.Equal("3B4", line.EndParts.Single().EntityLinks.Single().Handle);
                 Assert.Equal("21", group.Lines[1].EndParts.Single().Id);
             }
+            // The service fails on line 8's inline parts: the whole request fails.
+            using (TestCloud.Serve(d => PnId(d)["LineGroups"][0]["Lines"][0]["InlineParts"][0]["EntityLinks"][0]["DrawingId"] = "x"))
+                Assert.Throws<AggregateException>(() => AdWebServices.CreateGetExpandedPipeLineGroupRequest("P1", "5", "7").GetResponse());
         }
 
         [Fact]
         public void ServicesList_PicklistDescriptionsAndLineGroupCodes_Sorted()
         {
-            using (TestCloud.Start())
+            using (TestCloud.Start(pageSize: 1))
             {
                 var services = Get<GetServicesListResponse>(AdWebServices.CreateGetServicesListRequest("P1")).ServicesList;
                 Assert.Equal(new[] { "CW=Cooling Water", "PW=", "ST=Steam" }, services.Select(s => s.Key + "=" + s.Value));
@@ -168,7 +171,7 @@ namespace PnIDModeler.Tests
         [Fact]
         public void TableRows_WithTheirColumns()
         {
-            using (TestCloud.Start())
+            using (TestCloud.Start(pageSize: 3))
             {
                 var rows = Get<GetTableRowsResponse>(new GetTableRowsRequest("P1", "HandValves")).TableRowsList;
                 Assert.Equal(new[] { "12", "14", "16", "22" }, rows.Select(r => r.Id));
@@ -192,7 +195,7 @@ namespace PnIDModeler.Tests
         [Fact]
         public void GetProjectItem_FlattensTheRevisions_NullWhenNone()
         {
-            using (TestCloud.Start())
+            using (TestCloud.Serve(d => ((JObject)d["Projects"][0]["Documents"][1]).Remove("Lock")))
             {
                 ProjectItemInfo item = CloudDocumentService.GetProjectItem("P1", "FILE", "A.dwg");
                 Assert.Equal("CM1", item.Id);
@@ -205,6 +208,8 @@ namespace PnIDModeler.Tests
                 Assert.Equal(new DateTimeOffset(2024, 3, 1, 10, 0, 0, TimeSpan.Zero), item.CheckedInAt);
                 Assert.Equal("Added valves", item.Comments);
                 Assert.Null(CloudDocumentService.GetProjectItem("P1", "FILE", "C.dwg"));
+                // B.dwg is not checked out.
+                Assert.Null(CloudDocumentService.GetProjectItem("P1", "FILE", "B.dwg").CheckedOutBy);
             }
         }
 
@@ -254,6 +259,11 @@ namespace PnIDModeler.Tests
                     CloudDocumentService.DownloadPlantItem(project, item, fname, true, false);
                     Assert.Single(cloud.Requests, r => r.PathAndQuery.StartsWith("/oss/"));
                     Assert.False(File.GetAttributes(fname).HasFlag(FileAttributes.ReadOnly));
+
+                    // A missing local file is fetched without bOverride too.
+                    File.Delete(fname);
+                    CloudDocumentService.DownloadPlantItem(project, item, fname, false, false);
+                    Assert.Equal("stand-in drawing A", File.ReadAllText(fname));
                 }
             }
             finally
@@ -355,8 +365,7 @@ namespace PnIDModeler.Tests
                 Assert.Equal(HttpStatusCode.NotFound, Assert.IsType<WebRequestException>(e.InnerException).Code);
                 var http = Assert.Throws<P360WebResponseException>(() => new GetAllLineGroupsAndEndPartsRequest("P9").GetResponse());
                 Assert.Equal(HttpStatusCode.NotFound, http.Response.StatusCode);
-                // The item lookup swallows its failures.
-                Assert.Null(CloudDocumentService.GetProjectItem("P9", "FILE", "A.dwg"));
+                Assert.Throws<AggregateException>(() => CloudDocumentService.GetProjectItem("P9", "FILE", "A.dwg"));
 
                 var project = new ProjectInfo { Namespace = "ns-p1", Bucket = "bucket-p1" };
                 var item = new ProjectItemInfo { Name = "Gone.dwg", A360Id = "urn:gone", ModifiedAt = DateTimeOffset.Now };

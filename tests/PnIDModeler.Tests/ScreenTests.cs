@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
+using System.Web;
 using Autodesk.ProcessPower.P360.Data;
 using PnIDModeler.Models;
 using PnIDModeler.ViewModels;
@@ -81,6 +82,11 @@ namespace PnIDModeler.Tests
                 Assert.Same(b, Viewer.DisplayedDrawing);
                 Assert.Equal(b.ViewerURN, Viewer.JavaScriptInteractor.NewUrn);
             }
+            // The viewer page gets the drawing's URN in Base64 intact.
+            var row = new Row { Id = "9" };
+            row.Properties["Urn"] = "urn:adsk.wipprod:fs.file:vf.A~1?version=1";
+            string document = HttpUtility.ParseQueryString(new Uri(new DrawingInfoViewModel(row).ViewURL).Query)["document"];
+            Assert.Equal("dXJuOmFkc2sud2lwcHJvZDpmcy5maWxlOnZmLkF+MT92ZXJzaW9uPTE=", document);
         }
 
         [Fact]
@@ -221,6 +227,7 @@ namespace PnIDModeler.Tests
             Assert.True(new PnIDKey("P", "5", "7", null, "8") == new PnIDKey("P", "5", "7", null, "8"));
             Assert.True(new PnIDKey("P", "5", "7", null, "8") != new PnIDKey("P", "5", "7", null, "9"));
             Assert.False(new PnIDKey("P", "5", null, null) == null);
+            Assert.Single(new HashSet<PnIDKey> { new PnIDKey("P", "5", "7", "12", "8"), new PnIDKey("P", "6", "20", "12") });
         }
 
         [Fact]

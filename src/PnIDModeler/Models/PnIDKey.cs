@@ -169,8 +169,11 @@ namespace PnIDModeler.Models
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Null fields add 0; the mixed sum and difference wraps on overflow under the default
-            // unchecked context.
+            // Keys with a part are equal by project and part alone (see Equals), so only those
+            // two count. Null fields add 0; the mixed sum and difference wraps on overflow under
+            // the default unchecked context.
+            if (PartId != null)
+                return (ProjectId == null ? 0 : ProjectId.GetHashCode()) - PartId.GetHashCode();
             return (ProjectId == null ? 0 : ProjectId.GetHashCode())  + (DrawingId == null ? 0 : DrawingId.GetHashCode())  - (LineId == null ? 0 : LineId.GetHashCode())  - (BranchId == null ? 0 : BranchId.GetHashCode())  - (PartId == null ? 0 : PartId.GetHashCode());
         }
         /// <summary>

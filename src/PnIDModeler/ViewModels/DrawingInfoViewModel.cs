@@ -85,7 +85,8 @@ namespace PnIDModeler.ViewModels
                 if (DWGRow.Properties.ContainsKey("Urn") && DWGRow.Properties["Urn"] != null)
                 {
 #pragma warning disable CS0618 // Type or member is obsolete
-                    // Uses the URL-safe Base64 helper, while ViewURL below uses standard Base64.
+                    // Uses the URL-safe Base64 helper, while ViewURL below uses standard Base64,
+                    // escaped for its query string.
                     return Utils.ToSafeBase64String(DWGRow.Properties["Urn"] as string);
 #pragma warning restore CS0618 // Type or member is obsolete
                 }
@@ -100,7 +101,7 @@ namespace PnIDModeler.ViewModels
                 if (DWGRow.Properties.ContainsKey("Urn") && DWGRow.Properties["Urn"] != null)
                 {
                     string urn = DWGRow.Properties["Urn"] as string;
-                    urn = Convert.ToBase64String(Encoding.UTF8.GetBytes(urn));
+                    urn = HttpUtility.UrlEncode(Convert.ToBase64String(Encoding.UTF8.GetBytes(urn)));
                     // Tries the token with false first and falls back to true only when the result
                     // is empty.
                     string accessToken = AdWebServices.GetAccessToken(false );

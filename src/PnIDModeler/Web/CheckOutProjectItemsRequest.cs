@@ -20,8 +20,8 @@ namespace PnIDModeler.Web
             var url = P360SimpleODataClient.MakeRequestUri(string.Format("{0}/{1}", api, ProjectId));
             P360Response res = null;
             using (var client = AdWebServices.CreateSignedClient(url))
+            using (var msg = client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(SyncInfo), System.Text.Encoding.UTF8, "application/json")).Result)
             {
-                var msg = client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(SyncInfo), System.Text.Encoding.UTF8, "application/json")).Result;
                 // Checks the HTTP status before the body is read.
                 EnsureSuccess(msg);
                 // API version 1 returns a file body: it is copied to a temp file, and the response

@@ -145,13 +145,16 @@ namespace PnIDModeler.Web
                 request.Headers.Add("x-ads-acm-check-groups", "true");
                 request.Headers.Add("x-ads-acm-namespace", prjNamespace);
 
-                var imagedecoder = new PngBitmapDecoder(request.GetResponse().GetResponseStream(), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                using (WebResponse response = request.GetResponse())
+                {
+                    var imagedecoder = new PngBitmapDecoder(response.GetResponseStream(), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 
-                var frame0 = imagedecoder.Frames.First();
-                // A frozen frame can be passed to the UI thread from the worker thread that
-                // decoded it. OnLoad reads the whole stream before returning.
-                frame0.Freeze();
-                return frame0;
+                    var frame0 = imagedecoder.Frames.First();
+                    // A frozen frame can be passed to the UI thread from the worker thread that
+                    // decoded it. OnLoad reads the whole stream before returning.
+                    frame0.Freeze();
+                    return frame0;
+                }
             }
             catch(Exception e)
             {

@@ -102,8 +102,7 @@ namespace PnIDModeler.Web
 
                 try
                 {
-                    // If this call throws, parts still holds the start parts from above, so the
-                    // line gets its start parts copied as its inline parts.
+                    // A failure here ends the whole request, as it does for start and end parts.
                     parts = Task.Run<IEnumerable<PnIdPart>>(() =>
                                                                        P360SimpleODataClient.Instance.For<ProjectInfo>("Projects").Key(ProjectId)
                                                                .NavigateTo<DataSetInfo>(p => p.DataSets)
@@ -122,6 +121,7 @@ namespace PnIDModeler.Web
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
 
                 line.InlineParts = new List<PnIdPart>(parts);

@@ -95,11 +95,10 @@ namespace PnIDModeler.Web
                     info.Sequence = doc.Sequence;
                     info.Deleted = doc.Deleted;
 
-                    // Lock and its User are read without a null check, so any exception here is
-                    // caught below and the method returns null.
-                    info.CheckedOutClient = doc.Lock.Client;
-                    info.CheckedOutAt = doc.Lock.Date;
-                    info.CheckedOutBy = doc.Lock.User.Name;
+                    // A document that is not checked out has no lock, and leaves these empty.
+                    info.CheckedOutClient = doc.Lock?.Client;
+                    info.CheckedOutAt = doc.Lock?.Date;
+                    info.CheckedOutBy = doc.Lock?.User?.Name;
 
                     #region creation info
                     // With one revision it sets both creation and last-change fields, so a
@@ -109,7 +108,7 @@ namespace PnIDModeler.Web
                         var rev = doc.Revisions.FirstOrDefault();
                         info.Creator = rev.User.Name;
                         // DateModified.Value throws when the first revision has no modification
-                        // date, which also ends in a null result.
+                        // date.
                         info.CreatedAt = rev.DateModified.Value;
                         info.ModifiedBy = rev.User.Name;
                         info.ModifiedAt = rev.DateModified;
@@ -139,9 +138,10 @@ namespace PnIDModeler.Web
             catch (Exception ex)
             {
                 string str = ex.Message;
+                throw;
             }
 
-            // Null means either no matching document or any failure during the lookup or mapping.
+            // Null means no matching document; a failure during the lookup or mapping is thrown.
             return null;
         }
     }

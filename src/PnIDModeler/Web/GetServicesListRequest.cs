@@ -47,9 +47,26 @@ namespace PnIDModeler.Web
             }).Result;
             #endregion
 
-            // Only the first page of picklist rows is read, because this query is not followed by
-            // a paging loop.
-            foreach (Row service in tmp)
+            // Every page of picklist rows is read before the loop below reuses annotations.
+            var picklistRows = new List<Row>(tmp);
+            while (annotations.NextPageLink != null)
+            {
+                picklistRows.AddRange(Task.Run(() =>
+                {
+                    return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                    .Key(ProjectId)
+                    .NavigateTo<DataSetInfo>(p => p.DataSets)
+                    .Key("PnID")
+                    .NavigateTo<Table>(p => p.Tables)
+                    .Key("PnPPicklists")
+                    .NavigateTo<Row>(p => p.Rows)
+                    .Filter(p => p.Properties["PicklistName"] == "Services")
+                    .WithProperties(p => p.Properties)
+                    .FindEntriesAsync(annotations.NextPageLink, annotations);
+                }).Result);
+            }
+
+            foreach (Row service in picklistRows)
             {
                 // A failure for one picklist row is swallowed, so its values are skipped while the
                 // rest still load.
@@ -73,13 +90,33 @@ namespace PnIDModeler.Web
                     }).Result;
                     #endregion
 
-                    foreach (Row descRow in tmp2)
+                    var descRows = new List<Row>(tmp2);
+                    while (annotations.NextPageLink != null)
+                    {
+                        descRows.AddRange(Task.Run(() =>
+                        {
+                            return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                            .Key(ProjectId)
+                            .NavigateTo<DataSetInfo>(p => p.DataSets)
+                            .Key("PnID")
+                            .NavigateTo<Table>(p => p.Tables)
+                            .Key("PnPPicklistValues")
+                            .NavigateTo<Row>(p => p.Rows)
+                            .Filter(p => p.Properties["PicklistId"] == sericeId)
+                            .WithProperties(p => p.Properties)
+                            .FindEntriesAsync(annotations.NextPageLink, annotations);
+                        }).Result);
+                    }
+
+                    foreach (Row descRow in descRows)
                     {
                         object serviceId = descRow.Properties["PicklistValue"];
-                        object serviceDesc = descRow.Properties["PicklistValueDescription"];
+                        // A missing or null description reads as empty, like a code without one.
+                        object serviceDesc;
+                        descRow.Properties.TryGetValue("PicklistValueDescription", out serviceDesc);
                         // Indexer assignment lets a later row with the same value overwrite an
                         // earlier description instead of throwing.
-                        services[serviceId.ToString()] = serviceDesc.ToString();
+                        services[serviceId.ToString()] = Convert.ToString(serviceDesc);
                     }
                 }
                 catch { }
@@ -100,7 +137,24 @@ namespace PnIDModeler.Web
             }).Result;
             #endregion
 
-            foreach (Row p in tmp1)
+            var lineGroupRows = new List<Row>(tmp1);
+            while (annotations.NextPageLink != null)
+            {
+                lineGroupRows.AddRange(Task.Run(() =>
+                {
+                    return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                    .Key(ProjectId)
+                    .NavigateTo<DataSetInfo>(p => p.DataSets)
+                    .Key("PnID")
+                    .NavigateTo<Table>(p => p.Tables)
+                    .Key("PipeLineGroup")
+                    .NavigateTo<Row>(p => p.Rows)
+                    .WithProperties(p => p.Properties)
+                    .FindEntriesAsync(annotations.NextPageLink, annotations);
+                }).Result);
+            }
+
+            foreach (Row p in lineGroupRows)
             {
                 if (p.Properties.ContainsKey("Service") == true)
                 {

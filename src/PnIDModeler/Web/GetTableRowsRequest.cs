@@ -44,6 +44,23 @@ namespace PnIDModeler.Web
             List<Row> list = new List<Row>();
             list.AddRange(rowsResult);
 
+            // Each next page request updates ann.NextPageLink; it is null after the last page.
+            while (ann.NextPageLink != null)
+            {
+                rowsResult = Task.Run(async () => await
+                    P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
+                    .Key(ProjectId)
+                    .NavigateTo<DataSetInfo>(p => p.DataSets)
+                    .Key("ProcessPower")
+                    .NavigateTo<Table>(p => p.Tables)
+                    .Key(TableName)
+                    .NavigateTo<Row>(p => p.Rows)
+                    .WithProperties(p => p.Properties)
+                    .FindEntriesAsync(ann.NextPageLink, ann)
+                    ).Result;
+                list.AddRange(rowsResult);
+            }
+
             return new GetTableRowsResponse { TableRowsList = list };
         }
     }
