@@ -1,5 +1,0 @@
-using Autodesk.ProcessPower.P360.Data;
-
-namespace PnIDModeler.Web
-{
-}
