@@ -150,7 +150,7 @@ namespace PnIDModeler
         /// <summary>
         /// Deserializes the JSON of one entry. Returns null when no entry has exactly that name.
         /// </summary>
-        internal static object ReadObjectFromArchiveEntry<Type>(ZipArchive archive, string name)
+        internal static object ReadObjectFromArchiveEntry<T>(ZipArchive archive, string name)
         {
             ZipArchiveEntry entry = archive.GetEntry(name);
             if (entry != null)
@@ -159,7 +159,7 @@ namespace PnIDModeler
                 {
                     using (StreamReader reader = new StreamReader(zipStream))
                     {
-                        return JsonConvert.DeserializeObject<Type>(reader.ReadToEnd());
+                        return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
                     }
                 }
             }

@@ -118,19 +118,19 @@ namespace PnIDModeler
             str = string.Empty;
             try
             {
-                var base64EncodedBytes = base64EncodedData;
-                base64EncodedBytes = base64EncodedBytes.Replace('-', '+');
-                base64EncodedBytes = base64EncodedBytes.Replace('_', '/');
+                var base64 = base64EncodedData;
+                base64 = base64.Replace('-', '+');
+                base64 = base64.Replace('_', '/');
                 // Decode the Base64Url encoded string into a Base64 encoded string
-                switch (base64EncodedBytes.Length % 4)
+                switch (base64.Length % 4)
                 {
                     // Base64 length must be a multiple of 4. A 6-character input gets "==" to
                     // reach 8, and a 7-character one gets "=".
                     case 2:
-                        base64EncodedBytes += "==";
+                        base64 += "==";
                         break;
                     case 3:
-                        base64EncodedBytes += "=";
+                        base64 += "=";
                         break;
                     case 0:
                         break;
@@ -140,7 +140,7 @@ namespace PnIDModeler
                         break;
                 }
 
-                var res = System.Convert.FromBase64String(base64EncodedBytes);
+                var res = System.Convert.FromBase64String(base64);
                 str = System.Text.Encoding.UTF8.GetString(res);
 
             }

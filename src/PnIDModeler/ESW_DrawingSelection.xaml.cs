@@ -75,19 +75,19 @@ namespace PnIDModeler
         {
             // The selected line must be stored before the drawing lookup, because the loop matches
             // drawings by its DrawingId.
-            PnIdModelerContext viewModel = PnIdModelerContext.getPnIdModelerContext();
+            PnIdModelerContext context = PnIdModelerContext.getPnIdModelerContext();
 
             // The sender is a ListViewItem from the searched line list, so its DataContext is the
             // LineInfoViewModel that was clicked.
-            viewModel.SelectedLineInfo = (sender as ListViewItem).DataContext as LineInfoViewModel;
+            context.SelectedLineInfo = (sender as ListViewItem).DataContext as LineInfoViewModel;
 
             foreach (DrawingInfoViewModel drawing in ((DrawingSelectionViewModel)this.DataContext).DrawingsList)
             {
-                if (drawing.DrawingId == viewModel.SelectedLineInfo.DrawingId)
+                if (drawing.DrawingId == context.SelectedLineInfo.DrawingId)
                 {
                     // Only the first drawing whose DrawingId matches is used. If none matches,
                     // SelectedDrawing and the displayed drawing stay as they were.
-                    viewModel.SelectedDrawing = drawing;
+                    context.SelectedDrawing = drawing;
 
                     // Set Displayed drawing
                     foreach (ModelingViewModel modelingVM in ClientApp.ModelerViewModel.Pages)
@@ -147,10 +147,10 @@ namespace PnIDModeler
                 // Set Displayed drawing
                 foreach (ModelingViewModel modelingVM in ClientApp.ModelerViewModel.Pages)
                 {
-                    ViewerPanelViewModel mvpvVM = modelingVM as ViewerPanelViewModel;
-                    if (mvpvVM != null)
+                    ViewerPanelViewModel viewerVM = modelingVM as ViewerPanelViewModel;
+                    if (viewerVM != null)
                     {
-                        mvpvVM.DisplayedDrawing = vm.SelectedDrawing;
+                        viewerVM.DisplayedDrawing = vm.SelectedDrawing;
                         break;
                     }
                 } // Set Displayed drawing

@@ -55,15 +55,15 @@ namespace PnIDModeler
         {
             // Uses e.Source, not sender, so the button reached is the element that raised the
             // event.
-            var startPartButton = e.Source as Button;
-            if (startPartButton == null)
+            var partButton = e.Source as Button;
+            if (partButton == null)
                 return;
             var hoverVm = this.DataContext as PartsListViewModel;
 
             if (hoverVm == null)
                 return;
 
-            var hoverPartInfo = startPartButton.DataContext as PartInfoViewModel;
+            var hoverPartInfo = partButton.DataContext as PartInfoViewModel;
             if (hoverPartInfo == null)
                 return;
 
@@ -123,16 +123,16 @@ namespace PnIDModeler
             _pop.VerticalOffset = 10;
 
             //popup parent path
-            var popupPant = new Path();
-            popupPant.Fill = Brushes.White;
-            popupPant.Stretch = Stretch.Fill;
-            popupPant.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#804a4a4a"));
-            popupPant.StrokeThickness = 2;
-            popupPant.HorizontalAlignment = HorizontalAlignment.Stretch;
-            popupPant.VerticalAlignment = VerticalAlignment.Stretch;
+            var popupPath = new Path();
+            popupPath.Fill = Brushes.White;
+            popupPath.Stretch = Stretch.Fill;
+            popupPath.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#804a4a4a"));
+            popupPath.StrokeThickness = 2;
+            popupPath.HorizontalAlignment = HorizontalAlignment.Stretch;
+            popupPath.VerticalAlignment = VerticalAlignment.Stretch;
             // Outline is a 280x80 box with an arrow on the right edge whose tip is at (290,30);
             // Stretch.Fill scales it to the content.
-            popupPant.Data = Geometry.Parse("M0,0 L0,80 280,80 280,40 290,30 280,20 280,0 z");
+            popupPath.Data = Geometry.Parse("M0,0 L0,80 280,80 280,40 290,30 280,20 280,0 z");
 
             //on hover label
             var errorLabel = new Label();
@@ -294,7 +294,7 @@ namespace PnIDModeler
 
             // Compose popup grid panel with above controls
             var gridPanel = new Grid();
-            gridPanel.Children.Add(popupPant);
+            gridPanel.Children.Add(popupPath);
             gridPanel.Children.Add(popDP);
             // Apply popup
             _pop.Child = gridPanel;

@@ -74,20 +74,20 @@ namespace PnIDModeler
 
             // Any other authentication server leaves this null, so File.Exists returns false and
             // the error box shows an empty path.
-            string dist2 = null;
+            string viewerFile = null;
             if (AdWebServices.AuthenticationServer == Server.ProductionServer)
-                dist2 = Utils.GetPluginPath("LMVViewer.html");
+                viewerFile = Utils.GetPluginPath("LMVViewer.html");
 
             else if (AdWebServices.AuthenticationServer == Server.StagingServer)
-                dist2 = Utils.GetPluginPath("LMVViewer_Staging.html");
+                viewerFile = Utils.GetPluginPath("LMVViewer_Staging.html");
 
-            if (File.Exists(dist2))
+            if (File.Exists(viewerFile))
             {
-                BrowserView.Load(dist2);
+                BrowserView.Load(viewerFile);
             }
             else
             {
-                MessageBox.Show("Unable to load viewer file from " + dist2, "Error!");
+                MessageBox.Show("Unable to load viewer file from " + viewerFile, "Error!");
             }
         }
 
@@ -170,7 +170,7 @@ namespace PnIDModeler
 
             // Splitter thickness in pixels, used as a column width when horizontal and a row
             // height when vertical.
-            int startSize = 4;
+            int splitterSize = 4;
 
             if (bHorizontal)
             {
@@ -181,7 +181,7 @@ namespace PnIDModeler
                 Grid_Top.RowDefinitions[2].Height = new GridLength(0, GridUnitType.Pixel);
                 Grid_Top.ColumnDefinitions[0].MinWidth = 200;
                 Grid_Top.ColumnDefinitions[0].Width = new GridLength(300, GridUnitType.Pixel);
-                Grid_Top.ColumnDefinitions[1].Width = new GridLength(startSize, GridUnitType.Pixel);
+                Grid_Top.ColumnDefinitions[1].Width = new GridLength(splitterSize, GridUnitType.Pixel);
                 Grid_Top.ColumnDefinitions[2].MinWidth = 250;
                 Grid_Top.ColumnDefinitions[2].Width = new GridLength(2, GridUnitType.Star);
 
@@ -199,7 +199,7 @@ namespace PnIDModeler
             {
                 Grid_Top.RowDefinitions[0].MinHeight = 10;
                 Grid_Top.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
-                Grid_Top.RowDefinitions[1].Height = new GridLength(startSize, GridUnitType.Pixel);
+                Grid_Top.RowDefinitions[1].Height = new GridLength(splitterSize, GridUnitType.Pixel);
                 Grid_Top.RowDefinitions[2].MinHeight = 200;
                 Grid_Top.RowDefinitions[2].Height = new GridLength(2, GridUnitType.Star);
                 Grid_Top.ColumnDefinitions[0].MinWidth = 0;

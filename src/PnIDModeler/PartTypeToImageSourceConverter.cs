@@ -54,7 +54,7 @@ namespace PnIDModeler
             var partViewModel = value as PnIDModeler.ViewModels.PartInfoViewModel;
             if (partViewModel != null)
             {
-                object result = getImageFormSubstitutionPalettes(partViewModel.ClassName);
+                object result = getImageFromSubstitutionPalettes(partViewModel.ClassName);
                 if (result != null)
                     return result;
             }
@@ -175,7 +175,7 @@ namespace PnIDModeler
         /// Find Substitution Palettes Images using Class Name.
         /// </summary>
         /// <param name="pipclassName">Class Name in my palettes.</param>
-        private object getImageFormSubstitutionPalettes(string pipclassName)
+        private object getImageFromSubstitutionPalettes(string pipclassName)
         {
             // The context and its image table may be missing, for example before a project is
             // open. In that case the lookup just yields no override.
@@ -195,13 +195,13 @@ namespace PnIDModeler
         /// containing "ISO" with no entry of its own falls back to the "ISO" entry. Returns the
         /// first image listed for the class, or "" if none.
         /// </summary>
-        private string getIconFileName(string standand, string pnpClassName)
+        private string getIconFileName(string standard, string pnpClassName)
         {
             if (__classname2imagefilename == null)
                 buildClassname2ImageFileNameMap();
 
             List<string> standards = new List<string>() ;
-            standards.Add(standand);
+            standards.Add(standard);
             // PIP is the general fallback. It is never added twice when the project itself uses
             // PIP.
             if (!standards.Contains("PIP"))
@@ -232,7 +232,7 @@ namespace PnIDModeler
             }
             // ISA projects may also use icons from the Mechanical palettes. That entry is tried
             // only after the ISA and PIP lookups both fail.
-            if (standand == "ISA")
+            if (standard == "ISA")
             {
                 if (__classname2imagefilename.ContainsKey("Mechanical"))
                 {
@@ -375,22 +375,22 @@ namespace PnIDModeler
                                 string projectStand = retrieveProjectStandard(fullResource) ;
                                 string className=resource2classname[fullResource].ToLower() ;
 
-                                XmlNodeList numberlist=node.SelectNodes(".//Image") ;
-                                if(numberlist.Count >0)
+                                XmlNodeList imageNodes=node.SelectNodes(".//Image") ;
+                                if(imageNodes.Count >0)
                                 {
                                     List<XmlNode> image_64=new List<XmlNode>() ;
-                                    foreach(XmlNode number in numberlist)
+                                    foreach(XmlNode imageNode in imageNodes)
                                     {
                                         // Only 64-pixel images are used. Other sizes in the
                                         // catalog are ignored.
-                                        if(number.Attributes["cx"]!=null && number.Attributes["cx"].Value=="64")
+                                        if(imageNode.Attributes["cx"]!=null && imageNode.Attributes["cx"].Value=="64")
                                         {
-                                            image_64.Add(number);
+                                            image_64.Add(imageNode);
                                         }
                                     }
-                                    foreach (var number in image_64)
+                                    foreach (var imageNode in image_64)
                                     {
-                                        resourcestr = number.Attributes["resource"] != null ? number.Attributes["resource"].Value : null;
+                                        resourcestr = imageNode.Attributes["resource"] != null ? imageNode.Attributes["resource"].Value : null;
                                         if (resourcestr != null)
                                         {
                                             resourcestr = resourcestr.ToUpper();
@@ -491,30 +491,30 @@ namespace PnIDModeler
                             string className = nameNode.InnerText;
                             if (!string.IsNullOrEmpty(className))
                             {
-                                XmlNodeList numberlist = node.SelectNodes(".//Image");
-                                if (numberlist.Count > 0)
+                                XmlNodeList imageNodes = node.SelectNodes(".//Image");
+                                if (imageNodes.Count > 0)
                                 {
                                     className = className.ToLower();
                                     #region get image 64
                                     List<XmlNode> image_64 = new List<XmlNode>();
-                                    foreach (XmlNode number in numberlist)
+                                    foreach (XmlNode imageNode in imageNodes)
                                     {
-                                        if (number.Attributes["cx"] != null && number.Attributes["cx"].Value == "64")
+                                        if (imageNode.Attributes["cx"] != null && imageNode.Attributes["cx"].Value == "64")
                                         {
-                                            image_64.Add(number);
+                                            image_64.Add(imageNode);
                                         }
                                     }
                                     #endregion
 
                                     List<string> imagePathes = new List<string>();
-                                    foreach (var number in image_64)
+                                    foreach (var imageNode in image_64)
                                     {
                                         // A src attribute names a file in the Mechanical palette
                                         // folder and takes precedence over resource.
-                                        var resourcestr = number.Attributes["src"] != null ? number.Attributes["src"].Value : null;
+                                        var resourcestr = imageNode.Attributes["src"] != null ? imageNode.Attributes["src"].Value : null;
                                         if (resourcestr == null)
                                         {
-                                            resourcestr = number.Attributes["resource"] != null ? number.Attributes["resource"].Value : null;
+                                            resourcestr = imageNode.Attributes["resource"] != null ? imageNode.Attributes["resource"].Value : null;
                                             if (resourcestr != null)
                                             {
                                                 resourcestr = resourcestr.ToUpper();

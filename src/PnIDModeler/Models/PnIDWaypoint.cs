@@ -24,7 +24,7 @@ namespace PnIDModeler.Models
         public static string att_pnidDrawingCount = "Rvt.Attr.DrawingCount";
         public static string att_pnidLineGroupCount = "Rvt.Attr.LineGroupCount";
         public static string att_pipeAccessoryCount = "Rvt.Attr.PipeAccessoryCount";
-        public static string att_mechanicalEquipmentgCount = "Rvt.Attr.MechanicalEquipmentCount";
+        public static string att_mechanicalEquipmentCount = "Rvt.Attr.MechanicalEquipmentCount";
         public static string att_reducerCount = "Rvt.Attr.ReducerCount";
         public static string att_placePartCommand = "Rvt.Attr.PlacePartCommand";
         public static string att_mapToExistingCommand = "Rvt.Attr.MapToExistingCommand";

@@ -24,12 +24,12 @@ namespace PnIDModeler.ViewModels
         public string AssociatedProjectName {
             get
             {
-                string AssociatedProjectName = string.Empty;
+                string associatedProjectName = string.Empty;
                 if (ClientApp.HostApp != null)
                 {
-                    AssociatedProjectName = ClientApp.HostApp.GetAssociatedProjectName();
+                    associatedProjectName = ClientApp.HostApp.GetAssociatedProjectName();
                 }
-                return AssociatedProjectName;
+                return associatedProjectName;
             }
         }
 

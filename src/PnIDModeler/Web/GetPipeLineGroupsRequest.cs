@@ -40,7 +40,7 @@ namespace PnIDModeler.Web
             #region get items from P360 Public API
             // Task.Run moves the async OData call onto a pool thread before blocking on Result, so
             // a captured synchronization context is not needed to finish it.
-            var tmp = Task.Run(() =>
+            var page = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                 .Key(ProjectId)
@@ -54,13 +54,13 @@ namespace PnIDModeler.Web
             }).Result;
             #endregion
 
-            var jobs = new List<PnIdLineGroup>(tmp);
+            var lineGroups = new List<PnIdLineGroup>(page);
 
             // The same annotations object is passed to every page request, so each call overwrites
             // NextPageLink and the loop ends when a page carries none.
             while (annotations.NextPageLink != null)
             {
-                tmp = Task.Run(() =>
+                page = Task.Run(() =>
                 {
                     return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                     .Key(ProjectId)
@@ -72,11 +72,11 @@ namespace PnIDModeler.Web
                     .FindEntriesAsync(annotations.NextPageLink, annotations);
                 }).Result;
 
-                jobs.AddRange(tmp);
+                lineGroups.AddRange(page);
             }
 
             // The list is empty, not null, when the project has no matching line groups.
-            return new GetPipeLineGroupsResponse() { PipeLineGroups = jobs };
+            return new GetPipeLineGroupsResponse() { PipeLineGroups = lineGroups };
         }
     }
 

@@ -24,7 +24,7 @@ namespace PnIDModeler.Web
             #region get items from P360 Public API
             // Blocks on Result; a failed request surfaces as an AggregateException wrapping the
             // service error.
-            var tmp = Task.Run(() =>
+            var project = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                 .Key(this.ProjectId)
@@ -32,7 +32,7 @@ namespace PnIDModeler.Web
             }).Result;
             #endregion
 
-            return new GetProjectInfoResponse() { Project = tmp };
+            return new GetProjectInfoResponse() { Project = project };
         }
     }
 }

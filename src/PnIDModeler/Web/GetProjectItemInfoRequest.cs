@@ -50,7 +50,7 @@ namespace PnIDModeler.Web
                 var annotations = new ODataFeedAnnotations();
 
                 #region get items from P360 Public API
-                var tmp = Task.Run(() =>
+                var page = Task.Run(() =>
                 {
                     return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                     .Key(ProjectId)
@@ -60,11 +60,11 @@ namespace PnIDModeler.Web
                 }).Result;
                 #endregion
 
-                var jobs = new List<Document>(tmp);
+                var documents = new List<Document>(page);
 
                 while (annotations.NextPageLink != null)
                 {
-                    tmp = Task.Run(() =>
+                    page = Task.Run(() =>
                     {
                         return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                         .Key(ProjectId)
@@ -73,14 +73,14 @@ namespace PnIDModeler.Web
                         .FindEntriesAsync(annotations.NextPageLink, annotations);
                     }).Result;
 
-                    jobs.AddRange(tmp);
+                    documents.AddRange(page);
                 }
 
                 // Only the first document is used when several match, so the order returned by the
                 // service decides which.
-                if (jobs != null && jobs.Count > 0)
+                if (documents != null && documents.Count > 0)
                 {
-                    Document doc = jobs[0];
+                    Document doc = documents[0];
                     ProjectItemInfo info = new ProjectItemInfo();
 
                     info.Id = doc.Id;

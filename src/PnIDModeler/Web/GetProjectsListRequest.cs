@@ -17,22 +17,22 @@ namespace PnIDModeler.Web
         {
             var annotations = new ODataFeedAnnotations();
 
-            var tmp = Task.Run(() =>
+            var page = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects").FindEntriesAsync(annotations);
             }).Result;
 
-            var rawlist = new List<ProjectInfo>(tmp);
+            var rawlist = new List<ProjectInfo>(page);
 
             // Shared annotations hold the next page link; the loop stops once a page arrives
             // without one.
             while (annotations.NextPageLink != null)
             {
-                tmp = Task.Run(() =>
+                page = Task.Run(() =>
                 {
                     return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects").FindEntriesAsync(annotations.NextPageLink, annotations);
                 }).Result;
-                rawlist.AddRange(tmp);
+                rawlist.AddRange(page);
             }
             return new GetProjectsListResponse() { ProjectsList = rawlist.ToList() };
         }

@@ -32,7 +32,7 @@ namespace PnIDModeler.Web
             var annotations = new ODataFeedAnnotations();
 
             #region list of services from PicklistValuesTable
-            var tmp = Task.Run(() =>
+            var picklistPage = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                 .Key(ProjectId)
@@ -48,7 +48,7 @@ namespace PnIDModeler.Web
             #endregion
 
             // Every page of picklist rows is read before the loop below reuses annotations.
-            var picklistRows = new List<Row>(tmp);
+            var picklistRows = new List<Row>(picklistPage);
             while (annotations.NextPageLink != null)
             {
                 picklistRows.AddRange(Task.Run(() =>
@@ -72,10 +72,10 @@ namespace PnIDModeler.Web
                 // rest still load.
                 try 
                 {
-                    object sericeId = service.Properties["PnPID"];
+                    object picklistId = service.Properties["PnPID"];
 
                     #region list of service descriptions from picklist values table
-                    var tmp2 = Task.Run(() =>
+                    var valuesPage = Task.Run(() =>
                     {
                         return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                         .Key(ProjectId)
@@ -84,13 +84,13 @@ namespace PnIDModeler.Web
                         .NavigateTo<Table>(p => p.Tables)
                         .Key("PnPPicklistValues")
                         .NavigateTo<Row>(p => p.Rows)
-                        .Filter(p => p.Properties["PicklistId"] == sericeId)
+                        .Filter(p => p.Properties["PicklistId"] == picklistId)
                         .WithProperties(p => p.Properties)
                         .FindEntriesAsync(annotations);
                     }).Result;
                     #endregion
 
-                    var descRows = new List<Row>(tmp2);
+                    var descRows = new List<Row>(valuesPage);
                     while (annotations.NextPageLink != null)
                     {
                         descRows.AddRange(Task.Run(() =>
@@ -102,7 +102,7 @@ namespace PnIDModeler.Web
                             .NavigateTo<Table>(p => p.Tables)
                             .Key("PnPPicklistValues")
                             .NavigateTo<Row>(p => p.Rows)
-                            .Filter(p => p.Properties["PicklistId"] == sericeId)
+                            .Filter(p => p.Properties["PicklistId"] == picklistId)
                             .WithProperties(p => p.Properties)
                             .FindEntriesAsync(annotations.NextPageLink, annotations);
                         }).Result);
@@ -123,7 +123,7 @@ namespace PnIDModeler.Web
             }
 
             #region list of services from pipline group table
-            var tmp1 = Task.Run(() =>
+            var lineGroupPage = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                 .Key(ProjectId)
@@ -137,7 +137,7 @@ namespace PnIDModeler.Web
             }).Result;
             #endregion
 
-            var lineGroupRows = new List<Row>(tmp1);
+            var lineGroupRows = new List<Row>(lineGroupPage);
             while (annotations.NextPageLink != null)
             {
                 lineGroupRows.AddRange(Task.Run(() =>

@@ -27,7 +27,7 @@ namespace PnIDModeler.Web
         {
             var annotations = new ODataFeedAnnotations();
 
-            var tmp = Task.Run(() =>
+            var page = Task.Run(() =>
             {
                 return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                 .Key(ProjectId)
@@ -37,13 +37,13 @@ namespace PnIDModeler.Web
                 .FindEntriesAsync(annotations);
             }).Result;
 
-            var rawlist = new List<Table>(tmp);
+            var rawlist = new List<Table>(page);
 
             // Each page request reuses annotations, which updates NextPageLink; the loop ends when
             // it is null.
             while (annotations.NextPageLink != null)
             {
-                tmp = Task.Run(() =>
+                page = Task.Run(() =>
                 {
                     return P360SimpleODataClient.Instance.For<ProjectInfo>("Projects")
                     .Key(ProjectId)
@@ -52,7 +52,7 @@ namespace PnIDModeler.Web
                     .NavigateTo<Table>(p => p.Tables)
                     .FindEntriesAsync(annotations.NextPageLink, annotations);
                 }).Result;
-                rawlist.AddRange(tmp);
+                rawlist.AddRange(page);
             }
             return new GetTablesListResponse() { TablesList = rawlist };
         }

@@ -87,8 +87,8 @@ namespace PnIDModeler.Web
                 // host entry of the "p360" section.
                 if (P360APIVersion == 1)
                     return m_config["p360api:root"];
-                var host = m_p360config.GetSection<ApiRoot>("p360");
-                return host.host.Url;
+                var apiRoot = m_p360config.GetSection<ApiRoot>("p360");
+                return apiRoot.host.Url;
             }
         }
 
@@ -96,8 +96,8 @@ namespace PnIDModeler.Web
         {
             get
             {
-                var host = m_p360config.GetSection<ApiRoot>("p360data");
-                return host.host.Url;
+                var apiRoot = m_p360config.GetSection<ApiRoot>("p360data");
+                return apiRoot.host.Url;
             }
         }
 
@@ -105,8 +105,8 @@ namespace PnIDModeler.Web
         {
             get
             {
-                var host = m_p360config.GetSection<ApiRoot>("ds");
-                return host.host.Url;
+                var apiRoot = m_p360config.GetSection<ApiRoot>("ds");
+                return apiRoot.host.Url;
             }
         }
 
@@ -117,15 +117,15 @@ namespace PnIDModeler.Web
         {
             get
             {
-                var host = m_p360config.GetSection<ApiRoot>("p360");
-                if (host == null)
+                var apiRoot = m_p360config.GetSection<ApiRoot>("p360");
+                if (apiRoot == null)
                 {
                     return 1;
                 }
 
-                if (host.Version != 2)
+                if (apiRoot.Version != 2)
                     return 1;
-                return host.Version;
+                return apiRoot.Version;
             }
         }
 
@@ -193,9 +193,9 @@ namespace PnIDModeler.Web
     {
    
         private dynamic m_config;
-        public P360CloudConfig(string config)
+        public P360CloudConfig(string fileName)
         {
-            var content = File.ReadAllText(config);
+            var content = File.ReadAllText(fileName);
             m_config = JsonConvert.DeserializeObject(content);
         }
 

@@ -381,11 +381,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         /// <summary>
         /// Collects the A360 projects of all hubs the user can access
         /// </summary>
-        /// <param name="isNobub">set when no hub is available</param>
+        /// <param name="isNoHub">set when no hub is available</param>
         /// <returns>list of A360 projects</returns>
-        public List<DocA360Project> FetchA360Projects(out bool isNobub)
+        public List<DocA360Project> FetchA360Projects(out bool isNoHub)
         {
-            isNobub = false;
+            isNoHub = false;
             IPlantProjectsClient projectsClient = ProjectsService.Instance.Client;
             JsonApiResponse getA360HubsResponseJsonApi = null;
             // Task.Run keeps the await off any captured synchronization context, so Wait does not
@@ -404,7 +404,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             ConcurrentBag<DocA360Project> bag = new ConcurrentBag<DocA360Project>();
             if (hubs.Count == 0)
             {
-                isNobub = true;
+                isNoHub = true;
                 return bag.ToList();
             }
 
