@@ -102,7 +102,7 @@ namespace PnIDModeler
             if (string.IsNullOrEmpty(projectId)) return null;
             var syncData = new SyncMetadata()
             {
-                ProjectId = projectId.ToString(),
+                ProjectId = projectId,
                 ProjectPartType = "PnId",
                 ProjectFolderId = "ROOT",
             };

@@ -380,13 +380,9 @@ namespace PnIDModeler
             Focus();
             ThisControl = this;
 
-            PartsListViewModel partsListViewModel = this.DataContext as PartsListViewModel;
-            if (partsListViewModel == null)
-                return;
-
             // Each load resets the click mode to placing parts; the three action buttons below
             // switch it until the next load.
-            partsListViewModel.ClickType = PartsListClickType.PlacePart;
+            vm.ClickType = PartsListClickType.PlacePart;
         }
         private void Button_MapToExisting_Click(object sender, RoutedEventArgs e)
         {

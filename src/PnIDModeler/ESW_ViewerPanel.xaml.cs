@@ -70,7 +70,6 @@ namespace PnIDModeler
         private void loadBrowserView()
         {
             // load the static html for viewer
-            var parentDir = Directory.GetParent(Assembly.GetExecutingAssembly().Location);
 
             // Any other authentication server leaves this null, so File.Exists returns false and
             // the error box shows an empty path.

@@ -31,7 +31,7 @@ namespace PnIDModeler
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value == null)
-                return (System.Object)null;
+                return null;
             List<string> strContents = new List<string>() ;
             if(value is PnIDModeler.ViewModels.PartInfoViewModel)
             {
@@ -46,7 +46,7 @@ namespace PnIDModeler
                 strContents.Add((value as string).ToLower());
             }
             if (strContents.Count == 0)
-                return (object)null;
+                return null;
 
             #region update imagepath from substitution palettes.
             // Substitution palettes are consulted only for view models, and only by class name. A
@@ -65,7 +65,6 @@ namespace PnIDModeler
             foreach (string strLowerCaseContent in strContents)
             {
                 var context = PnIDModeler.Models.PnIdModelerContext.getPnIdModelerContext();
-                var modelFolder = System.IO.Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 if (context != null)
                 {
                     // getIconFileName returns "" when nothing is found. The IsNullOrEmpty check
@@ -87,7 +86,6 @@ namespace PnIDModeler
             foreach (string strLowerCaseContent in strContents)
             {
                 var context = PnIDModeler.Models.PnIdModelerContext.getPnIdModelerContext();
-                var modelFolder = System.IO.Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 if (context != null)
                 {
                     var trueName = getIconFileName(context.getProjectStandard(), strLowerCaseContent.Replace(" ", ""));
@@ -106,7 +104,6 @@ namespace PnIDModeler
             foreach (string strLowerCaseContent in strContents)
             {
                 var context = PnIDModeler.Models.PnIdModelerContext.getPnIdModelerContext();
-                var modelFolder = System.IO.Directory.GetParent(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 if (context != null)
                 {
                     var trueName = getIconFileName(context.getProjectStandard(), strLowerCaseContent.Replace(" ", "").Replace("-", ""));
@@ -475,9 +472,6 @@ namespace PnIDModeler
             {
                 using (Stream fileStream = myAssembly.GetManifestResourceStream(filepathelm))
                 {
-                    // This table is never filled. Resources are resolved only through
-                    // resource2image, so the default map must be built first.
-                    var resourceInt2Str = new Dictionary<string, string>();
 
                     var xmlDoc = new System.Xml.XmlDocument();
                     xmlDoc.Load(fileStream);

@@ -322,7 +322,7 @@ namespace PnIDModeler.ViewModels
                     // because we need to display a branch list if its a pipe line
                     if (StartPart.RowType == PartRowType.PipeLines)
                     {
-                        ShowBranchList((object)StartPart);
+                        ShowBranchList(StartPart);
                     }
                     else
                     {
@@ -336,7 +336,7 @@ namespace PnIDModeler.ViewModels
                     // because we need to display a branch list if its a pipe line
                     if (EndPart.RowType == PartRowType.PipeLines)
                     {
-                        ShowBranchList((object)EndPart);
+                        ShowBranchList(EndPart);
                     }
                     else
                     {
@@ -350,7 +350,7 @@ namespace PnIDModeler.ViewModels
                     {
                         if (sObjId.CompareTo(o.PartId.ToString()) == 0)
                         {
-                            PlacePartFromRow((PartInfoViewModel)o, o.Index);
+                            PlacePartFromRow(o, o.Index);
                             break;
                         }
                     }
@@ -442,7 +442,7 @@ namespace PnIDModeler.ViewModels
                     {
                         if (obj.ToString().CompareTo(o.PartId.ToString()) == 0)
                         {
-                            ClientApp.HostApp.MapPart((PartInfoViewModel)o);
+                            ClientApp.HostApp.MapPart(o);
                             break;
                         }
                     }
@@ -472,7 +472,7 @@ namespace PnIDModeler.ViewModels
                     {
                         if (obj.ToString().CompareTo(o.PartId.ToString()) == 0)
                         {
-                            ClientApp.HostApp.ClearMap((PartInfoViewModel)o);
+                            ClientApp.HostApp.ClearMap(o);
                             break;
                         }
                     }
@@ -502,7 +502,7 @@ namespace PnIDModeler.ViewModels
                     {
                         if (obj.ToString().CompareTo(o.PartId.ToString()) == 0)
                         {
-                            ClientApp.HostApp.IgnorePart((PartInfoViewModel)o, true);
+                            ClientApp.HostApp.IgnorePart(o, true);
                             break;
                         }
                     }
@@ -529,7 +529,7 @@ namespace PnIDModeler.ViewModels
                     {
                         if (sObjId.CompareTo(o.PartId.ToString()) == 0)
                         {
-                            ZoomAndSelectPart((PartInfoViewModel)o,true);
+                            ZoomAndSelectPart(o,true);
                             break;
                         }
                     }

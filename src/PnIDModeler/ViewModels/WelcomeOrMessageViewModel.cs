@@ -39,7 +39,7 @@ namespace PnIDModeler.ViewModels
                 Autodesk.Revit.AdWebServicesBase instance = Autodesk.Revit.AdWebServicesBase.GetInstance();
                 // No session, or an expired login, counts as entitled, so the screen shows the
                 // enabled state until a signed-in check can fail.
-                if ((object)instance == null || !instance.IsLoggedIn() || instance.IsLoginExpired())
+                if (instance == null || !instance.IsLoggedIn() || instance.IsLoginExpired())
                     return true;
                 // When the dockable window is hidden, the entitlement query is skipped and the
                 // result is true.

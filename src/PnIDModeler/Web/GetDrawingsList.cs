@@ -110,9 +110,8 @@ namespace PnIDModeler.Web
                     drawing.Properties.Add("ThumbnailBitmap", b);
                     
                 }
-                catch(Exception e)
+                catch (Exception)
                 {
-                    string em = e.Message;
                 }
                 // The row is kept even when its link or thumbnail failed, so it still shows in the
                 // list.
@@ -156,10 +155,9 @@ namespace PnIDModeler.Web
                     return frame0;
                 }
             }
-            catch(Exception e)
+            catch (Exception)
             {
                 // Any failure gives a null thumbnail, not an exception.
-                string em = e.Message;
             }
             return null;
         }

@@ -97,13 +97,11 @@ namespace PnIDModeler.Web
                                                                                 .FindEntriesAsync()
                                                                     ).Result;
 
-                // Start parts have no try, so a failure here ends the whole request.
+                // A failure fetching start parts ends the whole request.
                 line.StartParts = new List<PnIdPart>(parts);
 
-                try
-                {
-                    // A failure here ends the whole request, as it does for start and end parts.
-                    parts = Task.Run<IEnumerable<PnIdPart>>(() =>
+                // A failure here ends the whole request, as it does for start and end parts.
+                parts = Task.Run<IEnumerable<PnIdPart>>(() =>
                                                                        P360SimpleODataClient.Instance.For<ProjectInfo>("Projects").Key(ProjectId)
                                                                .NavigateTo<DataSetInfo>(p => p.DataSets)
                                                                .Key("PnID").As<PnIdDataSetInfo>()
@@ -118,11 +116,6 @@ namespace PnIDModeler.Web
                                                                .WithProperties(p => p.Properties)
                                                                            .FindEntriesAsync()
                                                                ).Result;
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
 
                 line.InlineParts = new List<PnIdPart>(parts);
 

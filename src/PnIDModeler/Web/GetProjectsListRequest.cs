@@ -34,7 +34,7 @@ namespace PnIDModeler.Web
                 }).Result;
                 rawlist.AddRange(page);
             }
-            return new GetProjectsListResponse() { ProjectsList = rawlist.ToList() };
+            return new GetProjectsListResponse() { ProjectsList = rawlist };
         }
     }
 }

@@ -370,8 +370,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
             catch (Exception ex)
             {
-                string exmsg = ex.Message;
-                ClientApp.HostApp.PnidJournalComment(MethodInfo.GetCurrentMethod().Name, exmsg);
+                ClientApp.HostApp.PnidJournalComment(MethodInfo.GetCurrentMethod().Name, ex.Message);
                 throw;
             }
 
