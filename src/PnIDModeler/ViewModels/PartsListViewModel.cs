@@ -22,17 +22,11 @@ namespace PnIDModeler.ViewModels
     /// </summary>
     public class PartsListViewModel : ModelingViewModel
     {
-        public enum PartsListClickType {
-            PlacePart, 
-            MapToExisting,
-            ClearMapping,
-            IgnorePart
-        };
         /// <summary>
         /// Decides which action the next PlacePart call runs during journal replay. It is reset to
         /// PlacePart before each dispatch, so each recorded click runs its action once.
         /// </summary>
-        public ViewModels.PartsListClickType ClickType;
+        public PartsListClickType ClickType;
 
         private ICommand _PlacePartCommand;
         private ICommand _MapPartCommand;
@@ -280,7 +274,7 @@ namespace PnIDModeler.ViewModels
             IgnorePartCommand = new RelayCommand(IgnorePart);
             ZoomToPartCommand = new RelayCommand(ZoomToPart);
             BranchListCommand = new RelayCommand(ShowBranchList);
-            ClickType = ViewModels.PartsListClickType.PlacePart;
+            ClickType = PartsListClickType.PlacePart;
         }
 
         private void PlacePart(object obj)
@@ -290,16 +284,16 @@ namespace PnIDModeler.ViewModels
             // click defaults to placing.
             if (Autodesk.Revit.UI.BrowserUtility.IsJournalReplaying()) {
                 switch (ClickType) {
-                    case ViewModels.PartsListClickType.ClearMapping:
-                        ClickType = ViewModels.PartsListClickType.PlacePart;                                
+                    case PartsListClickType.ClearMapping:
+                        ClickType = PartsListClickType.PlacePart;                                
                         ClearMap(obj);
                         return;
-                    case ViewModels.PartsListClickType.IgnorePart:
-                        ClickType = ViewModels.PartsListClickType.PlacePart;
+                    case PartsListClickType.IgnorePart:
+                        ClickType = PartsListClickType.PlacePart;
                         IgnorePart(obj);
                         return;
-                    case ViewModels.PartsListClickType.MapToExisting:
-                        ClickType = ViewModels.PartsListClickType.PlacePart;
+                    case PartsListClickType.MapToExisting:
+                        ClickType = PartsListClickType.PlacePart;
                         MapPart(obj);
                         return;
                 }                
@@ -307,8 +301,8 @@ namespace PnIDModeler.ViewModels
             else {
                 // Outside replay the three other actions have their own commands, so any leftover
                 // ClickType is reset to the default.
-                if(ClickType != ViewModels.PartsListClickType.PlacePart) {
-                    ClickType = ViewModels.PartsListClickType.PlacePart;
+                if(ClickType != PartsListClickType.PlacePart) {
+                    ClickType = PartsListClickType.PlacePart;
                 }                
             }
             // Ids are matched by string against PartId. Start and end rows are checked before the
