@@ -20,7 +20,7 @@ namespace PnIDModeler
             // Splits into scheme and token only at the first space, e.g. "Bearer abc" gives
             // "Bearer" and "abc".
             var tokens = signature.Split(_Space, 2);
-            request.Headers.Authorization = new AuthenticationHeaderValue(tokens[0], tokens[1]); ;
+            request.Headers.Authorization = new AuthenticationHeaderValue(tokens[0], tokens[1]);
 
             return base.SendAsync(request, cancellationToken);
         }

@@ -59,7 +59,7 @@ namespace PnIDModeler.Web
     }
 
     /// <summary>
-    /// Holds table rows; it is not built by any request shown here.
+    /// Holds the rows that GetTableRowsRequest reads.
     /// </summary>
     public class GetTableRowsResponse : P360Response
     {
