@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Autodesk.ProcessPower.P360.Data;
 using Simple.OData.Client;
